@@ -1,0 +1,14 @@
+/*
+ * Two string properties whose lowercase names match JSON keys directly.
+ */
+using Newtonsoft.Json;
+
+namespace EasyPay.Model
+{
+    internal class WechatUserInfoResponseModel
+    {
+        public string headimgurl { get; set; }
+        public string nickname { get; set; }
+    }
+
+}

@@ -1,0 +1,23 @@
+/*
+ * Alipay subscription offer pop-up; whichever command closes it sets NewUserDiscountsRemindAgain
+ * to true, whatever NotRemindAgain holds.
+ */
+using CouponsMg.Coupons;
+using GalaSoft.MvvmLight;
+using System.Windows;
+using System.Windows.Interop;
+
+namespace EasyPay.ViewModel.Activity
+{
+    public class AlipaySubscriptionActivityViewModel : ActivityViewModelBase
+    {
+        public AlipaySubscriptionActivityViewModel():base(ActivityEnum.AlipaySubscription)
+        {
+        }
+
+        protected override void TipNotRemindAgai()
+        {
+            GlobalConfig.GlobalConfig.PDFConverterConfig.ActivityConfig.NewUserDiscountsRemindAgain = true;
+        }
+    }
+}
