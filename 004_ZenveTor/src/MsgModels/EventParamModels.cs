@@ -45,9 +45,9 @@ namespace ZenveTor.MsgModels
     }
 
     /// <summary>
-    /// Members without JsonProperty serialize under their own names, such as ActionType and
-    /// Location; their setters are internal and unattributed, so Newtonsoft.Json does not restore
-    /// them when reading JSON back.
+    /// Members with a bare JsonProperty serialize under their own names, such as ActionType and
+    /// Location; the attribute lets Newtonsoft.Json restore them through their internal setters
+    /// when a stored message is read back.
     /// </summary>
     public class PageEventParamModel : IEventParamModel
     {
@@ -71,66 +71,79 @@ namespace ZenveTor.MsgModels
         /// <summary>
         /// 自定义属性
         /// </summary>
+        [JsonProperty]
         public string customProperty { get; internal set; }
         /// <summary>
         /// 声明是来源 
         /// </summary>
+        [JsonProperty]
         public string Source { get; internal set; }
         /// <summary>
         /// 点击行为
         /// </summary>
+        [JsonProperty]
         public string ActionType { get; internal set; }
         /// <summary>
         /// 功能名称
         /// </summary>
+        [JsonProperty]
         public string function_name { get; internal set; }
         /// <summary>
         /// Like?
         /// </summary>
+        [JsonProperty]
         public string is_like { get; internal set; }
 
         /// <summary>
         /// 步骤名
         /// </summary>
+        [JsonProperty]
         public string step_name { get; internal set; }
         /// <summary>
         /// 状态
         /// </summary>
+        [JsonProperty]
         public string Statue { get; internal set; }
 
         /// <summary>
-        /// A string, so the count travels as text; with no JsonProperty it is written as
+        /// A string, so the count travels as text; the bare JsonProperty writes it as
         /// "PagesNum".
         /// </summary>
+        [JsonProperty]
         public string PagesNum { get; internal set; }
         /// <summary>
         /// 失败原因
         /// </summary>
+        [JsonProperty]
         public string FailReason { get; internal set; }
         /// <summary>
         /// 页面名称
         /// </summary>
+        [JsonProperty]
         public string Location { get; internal set; }
         /// <summary>
         /// 携带的自定义属性
         /// </summary>
+        [JsonProperty]
         public Dictionary<string, string> CustomDict { get; internal set; }
         /// <summary>
         /// 点击行为
         /// </summary>
+        [JsonProperty]
         public string Button_Click { get; internal set; }
 
         /// <summary>
         /// 态 打开软件/点击数量    ADS中的事件一致
         /// </summary>
+        [JsonProperty]
         public string state { get; internal set; }
     }
 
     /// <summary>
     /// When sent through Post, PostPublicEvent adds a click event built from VipSource and PaidSucc
     /// unless the event name is the launch literal. Through its base classes it also carries every
-    /// page field. Its public fields are serialized and, unlike the inherited internal-set
-    /// properties, restored on deserialization.
+    /// page field. Its public fields, like the inherited properties, are serialized and restored
+    /// on deserialization.
     /// </summary>
     public class PurchaseVipEventParamModel:AppLaunchEventParamModel
     {
@@ -254,6 +267,7 @@ namespace ZenveTor.MsgModels
             permanent = 13,
             three_years = 36,
             unknow = 0,
+            Vip = 2,
         }
 
     }

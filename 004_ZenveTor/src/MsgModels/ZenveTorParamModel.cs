@@ -67,7 +67,7 @@ namespace ZenveTor.MsgModels
         /// <summary>
         /// 事件属性
         /// </summary>
-        [JsonProperty("ep")]
+        [JsonProperty("ep", TypeNameHandling = TypeNameHandling.Auto)]
         public IEventParamModel EventParam { get; set; }
 
         /// <summary>

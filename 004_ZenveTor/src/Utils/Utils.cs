@@ -176,7 +176,8 @@ namespace ZenveTor.Utils
                 // for storage carry these values; Type is always "b" here.
                 msg.UserInfo.IsVip = ChangeVip;
                 msg.UserInfo.Type = "b";
-                var client = new RestClient(url);
+                // ZENVETOR_URL（环境变量）可改写上传地址，例如 http://127.0.0.1:5080
+                var client = new RestClient(Environment.GetEnvironmentVariable("ZENVETOR_URL") ?? url);
                 // 10000 ms per attempt, so a message that times out three times holds one pool
                 // task for about 30 seconds.
                 client.Timeout = 10000;

@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows;
 using EasyPay.Model;
 using ZenveTor.MsgModels;
 using ZenveTor.Utils;
@@ -109,7 +108,7 @@ namespace EasyPay.JsonModel
         {
             //统计相关参数
             ZenveTorParamByAliModel netPowParamByAliModel =
-                    NetPowParamFactory.Instance.GetModelByPurchaseByAli(PurchaseEventParamModel.PurchaseCategory.Vip,
+                    BelviLixParamFactory.Instance.GetModelByPurchaseByAli(PurchaseEventParamModel.PurchaseCategory.Vip,
                         0,
                         "CNY", "ali", "直接购买", true, "支付宝签约", "");
             // The statistics model carries category Vip, amount 0 and CNY, whatever the plan
