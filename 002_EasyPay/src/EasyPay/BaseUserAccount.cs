@@ -10,19 +10,16 @@
  */
 using EasyPay.Enums;
 using EasyPay.Model;
-using EasyPay.Tool;
 using EasyPay.Utils;
 using EasyPay.View;
 using EasyPay.View.Control;
 using EasyPay.ViewModel;
 using EasyPay.ViewModel.ControlViewModel;
 using GalaSoft.MvvmLight.Messaging;
-using HandyControl.Controls;
 using HandyControl.Tools.Extension;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
 
 namespace EasyPay
 {
@@ -60,7 +57,7 @@ namespace EasyPay
         {
             // The platform is chosen once at construction from the runtime environment; the
             // protected setter lets subclasses replace it.
-            CurrentPlatform = EnvironmentHelper.IsUWPEnvironment ? Platform.UWP : Platform.Win32;
+            CurrentPlatform = ZenveTor.Utils.EnvironmentHelper.IsUWPEnvironment ? Platform.uwp : Platform.win32;
         }
 
         /// <summary>

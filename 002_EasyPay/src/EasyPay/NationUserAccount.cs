@@ -3,11 +3,10 @@ using CommonLibrary.Tools;
 using EasyPay.Enums;
 using EasyPay.JsonModel;
 using EasyPay.Model;
-using EasyPay.Tool;
-using EasyPay.Utils;
 using Newtonsoft.Json;
 using ZenveTor;
 using RestSharp;
+using DataFormat = RestSharp.DataFormat;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +21,6 @@ using System.Windows.Interop;
 using System.Windows.Navigation;
 using EasyPay.LySdk;
 using Newtonsoft.Json.Linq;
-using System.Net;
 
 namespace EasyPay
 {
@@ -379,6 +377,12 @@ namespace EasyPay
         }
         #endregion
         #region 获取会员订阅信息
+        /// <summary>获取当前产品（包名）的全部可购买产品功能</summary>
+        public override Task<bool> GetAllPrivilegeItem()
+        {
+            return GetAllPrivilegeItem(null);
+        }
+
         /// <summary>获取指定可购买产品功能</summary>
         /// <returns>获取是否成功</returns>
         public override Task<bool> GetAllPrivilegeItem(string[] priceIds)
@@ -893,7 +897,7 @@ namespace EasyPay
                     EasyPay.Tool.WindowsApiHelper.SendMessagetToOherWindow("LantanexPDF", "LoginOut");
                 }
             }
-            if (UserAccountHelper.CurrentPlatform == CommonLibrary.Enums.DataServicesPlatform.EvritraLy)
+            if (UserAccountHelper.CurrentPlatform == CommonLibrary.Enums.DataServicesPlatform.Evritra_LY)
             {
                 LyHelper.LYSDK_LidLogout();
                 LyUserInfo.Instance.Clear();
@@ -991,7 +995,7 @@ namespace EasyPay
                             restRequest.AddHeader("realm", LyHelper.EvritraRealm);
                             BaseModel baseModel = new BaseModel();
                             var signDataDictionary = JsonConvert.DeserializeObject<SortedDictionary<string, string>>(JsonConvert.SerializeObject(baseModel));
-                            baseModel.sign = NetPowerZip.LySdk.ApiSign.SignGenereate.CreateRequestMySign(signDataDictionary);
+                            baseModel.sign = TorlaVexZip.LySdk.ApiSign.SignGenereate.CreateRequestMySign(signDataDictionary);
                             restRequest.AddJsonBody(baseModel);
                             IRestResponse<LySdk.HttpMessageModel> SucMessageModel =
                                 restClient.Post<LySdk.HttpMessageModel>(restRequest);

@@ -10,7 +10,6 @@
 using CommonLibrary.Enums;
 using EasyPay.Enums;
 using GoogleAnalysis.Shared;
-using TorlaVexZip.LySdk.ApiSign;
 using RestSharp;
 using System;
 using System.Collections.Generic;
@@ -19,11 +18,7 @@ using System.Reflection;
 using EasyPay.Utils;
 using EasyPay.Model;
 using EasyPay.JsonModel;
-using HandyControl.Controls;
 using System.Windows.Threading;
-using CommonLibrary;
-using EasyPay.Tool;
-using System.Net.NetworkInformation;
 
 namespace EasyPay
 {
@@ -542,7 +537,7 @@ namespace EasyPay
             // Set last, after analytics has started: the Microsoft account is used in a UWP
             // environment and the national account otherwise.
             DefaultAccount =
-            EnvironmentHelper.IsUWPEnvironment ? (IUserAccount)new MicrosoftUserAccount() :
+            ZenveTor.Utils.EnvironmentHelper.IsUWPEnvironment ? (IUserAccount)new MicrosoftUserAccount() :
             new NationUserAccount();
         }
 

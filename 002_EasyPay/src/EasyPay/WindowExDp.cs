@@ -4,10 +4,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using HandyControl.Controls;
-using EasyPay.Windows;
-using CommonLibrary.Enums;
-using GoogleAnalysis.Shared;
 
 namespace EasyPay
 {

@@ -2,7 +2,6 @@ using EasyPay;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using System.Xml.Serialization;
 
 namespace CouponsMg.Coupons
 {

@@ -1,8 +1,6 @@
 using CouponsMg.Utils;
 using EasyPay;
-using EasyPay.Utils;
 using ZenveTor;
-using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

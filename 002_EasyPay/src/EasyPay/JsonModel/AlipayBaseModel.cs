@@ -11,11 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using CommonLibrary.Enums;
-using CommonLibrary.Tools;
-using EasyPay.Enums;
 using ZenveTor.MsgModels;
-using ZenveTor.Utils;
 
 namespace EasyPay.JsonModel
 {

@@ -6,9 +6,6 @@
  * keeps the configured service description unchanged and adds first-time price, subject, VIP
  * length, sign scene and execute-time offset.
  */
-using CommonLibrary.Enums;
-using CommonLibrary.Tools;
-using EasyPay.Enums;
 using System.Collections.Generic;
 
 namespace EasyPay.JsonModel

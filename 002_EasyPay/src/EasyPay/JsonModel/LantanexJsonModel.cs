@@ -5,8 +5,6 @@
  * so the sign does not depend on order, user or token fields. head is rebuilt on each read. The
  * two wrapper classes at the end describe the price-list reply.
  */
-using CommonLibrary.Enums;
-using CommonLibrary.Tools;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -7,11 +7,7 @@
  * order data.
  */
 using CommonLibrary;
-using EasyPay.Enums;
-using TorlaVexZip.LySdk.ApiSign;
-using RestSharp;
 using System;
-using System.Windows.Forms;
 
 namespace EasyPay.LySdk
 {

@@ -2,7 +2,6 @@
  * WPF value converter from bool to Visibility: true or null shows the element and false collapses
  * it. ConvertBack throws NotSupportedException, so it only serves one-way bindings.
  */
-using Newtonsoft.Json;
 using System;
 using System.Windows;
 using System.Windows.Data;

@@ -10,7 +10,6 @@
 using CommonLibrary.Enums;
 using CommonLibrary.Tools;
 using EasyPay.ViewModel;
-using ZenveTor.Helper;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

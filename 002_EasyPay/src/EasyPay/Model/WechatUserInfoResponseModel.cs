@@ -1,7 +1,6 @@
 /*
  * Two string properties whose lowercase names match JSON keys directly.
  */
-using Newtonsoft.Json;
 
 namespace EasyPay.Model
 {

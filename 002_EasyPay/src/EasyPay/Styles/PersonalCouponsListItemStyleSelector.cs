@@ -5,8 +5,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using EasyPay.Model;
-using EasyPay.ViewModel;
 
 namespace EasyPay.Styles
 {

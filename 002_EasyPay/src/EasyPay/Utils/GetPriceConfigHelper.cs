@@ -5,9 +5,6 @@
  * return the value as text, or an empty string when any level is missing or the text will not
  * parse.
  */
-using EasyPay.ViewModel.ControlViewModel;
-using GlobalConfig;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZenveTor;
 using System;
@@ -57,7 +54,7 @@ namespace EasyPay.Utils
             catch (Exception ex)
             {
                 GetPriceErrorThenBaceConfig();
-                ZenveTorManager.TrackCustomEventReport("下载价格配置文件失败", "下载价格配置文件失败");
+                ZenveTorManager.TrackCustomEventReport("下载价格配置文件失败", "下载价格配置文件失败", "");
                 ZenveTorManager.ReportException(ex);
             }
         }

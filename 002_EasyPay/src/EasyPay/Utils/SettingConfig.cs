@@ -7,12 +7,8 @@
  */
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
-using System.Windows.Controls;
 using System.Xml.Serialization;
 
-using System.Security.Policy;
-using EasyPay.Enums;
 
 namespace EasyPay.Utils
 {

@@ -9,7 +9,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using HandyControl.Tools.Extension;
-using System.Windows.Threading;
 using GoogleAnalysis.Shared;
 
 namespace EasyPay.ViewModel
@@ -41,7 +40,7 @@ namespace EasyPay.ViewModel
         /// <summary>
         /// True only on non-win32 platforms and before a fixed cutoff time.
         /// </summary>
-        public bool IsDisplayDoubleEleven => DateTime.Now < DateTime.Parse("2022/1/1 00:00:00") && UserAccountHelper.CurrentPlatform != Enums.Platform.win32;
+        public bool IsDisplayDoubleEleven => DateTime.Now < DateTime.Parse("2022/1/1 00:00:00") && UserAccountHelper.DefaultAccount.CurrentPlatform != Enums.Platform.win32;
         public bool IsShowDiscountNative => IsShowDiscount && UserAccountHelper.DefaultAccount.CurrentPlatform == Enums.Platform.win32;
         public bool IsShowDiscountMicrosoft => IsShowDiscount && UserAccountHelper.DefaultAccount.CurrentPlatform == Enums.Platform.uwp;
 

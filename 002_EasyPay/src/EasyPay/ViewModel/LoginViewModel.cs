@@ -7,9 +7,7 @@
  * the dialog must supply; if it is unset, closing does nothing. Each user action sends its
  * analytics point before doing any work.
  */
-using EasyPay;
 using EasyPay.Enums;
-using EasyPay.Model;
 using EasyPay.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -146,9 +144,9 @@ namespace EasyPay.ViewModel
         public RelayCommand BuyVipCommand { get; set; }
 
 
-        private UserInfo userInfo;
+        private Model.UserInfo userInfo;
 
-        public UserInfo UserInfo
+        public Model.UserInfo UserInfo
         {
             get { return userInfo; }
             set { Set(ref userInfo, value); }
@@ -183,7 +181,7 @@ namespace EasyPay.ViewModel
         {
             // Invoke runs the block synchronously on the UI thread, so the WPF change
             // notifications are raised there whichever thread called in.
-            App.Current.Dispatcher.Invoke(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 UserLoginStatus = UserAccountHelper.DefaultAccount.CurrentLoginStatus;
                 // When User is null, IsVIP keeps its previous value instead of being cleared.
@@ -200,7 +198,7 @@ namespace EasyPay.ViewModel
                 {
                     // The display name falls back to UserName when ShowName is null, empty or
                     // whitespace.
-                    UserInfo = new UserInfo()
+                    UserInfo = new Model.UserInfo()
                     {
                         Name = string.IsNullOrWhiteSpace(UserAccountHelper.DefaultAccount.User.ShowName) ? UserAccountHelper.DefaultAccount.User.UserName : UserAccountHelper.DefaultAccount.User.ShowName,
                         IsVIP = UserAccountHelper.DefaultAccount.User.IsVIP,

@@ -13,16 +13,12 @@ namespace EasyPay.ViewModel
 {
     using CommonLibrary.Enums;
     using CommonLibrary.Tools;
-    using EasyPay.CouponsMg.Coupons;
-    using EasyPay.CouponsWM;
-    using EasyPay.Dao.Model.Enums;
     using EasyPay.Enums;
     using EasyPay.Model;
     using EasyPay.Properties;
     using EasyPay.Utils;
     using EasyPay.View;
     using EasyPay.View.Activity;
-    using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
     using GlobalConfig;
     using GoogleAnalysis.Shared;
@@ -36,16 +32,8 @@ namespace EasyPay.ViewModel
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Media.Imaging;
-    using System.Windows.Media.Animation;
-    using EasyPay.Interface.CouponsMg;
-    using EasyPay.Model.CouponsMg;
-    using EasyPay.CouponsWM.CouponsOperation;
-    using EasyPay.CouponsWM.TradeInDiscounts;
-    using EasyPay.CouponsMg.Coupons.Conversion90DiscountCoupons;
     using GalaSoft.MvvmLight.Messaging;
     using HandyControl.Controls;
-    using HandyControl.Interactivity;
-    using HandyControl.Data;
 
     /// <summary>
     /// SelectedPurchaseItem, ProductsPurchaseItems, EnterprisePurchaseItems,
@@ -697,7 +685,7 @@ namespace EasyPay.ViewModel
             {
                 if (UserAccountHelper.IsEvritraLYMode)
                 {
-                    bool result = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(ZXFocusLogin: false, openBrowser: false);
+                    bool result = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false, false);
 
                     if (result)
                         Messenger.Default.Send("1", "LoginStatue");
@@ -1414,7 +1402,7 @@ namespace EasyPay.ViewModel
         {
             AnalysisServices.SendDataBuriedPoint("VIP页面-关闭");
 
-            BaseUserAccount userAccount = UserAccountHelper.DefaultAccount;
+            BaseUserAccount userAccount = (BaseUserAccount)UserAccountHelper.DefaultAccount;
             userAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
             userAccount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
@@ -1461,11 +1449,11 @@ namespace EasyPay.ViewModel
                     {
                         x.SelectedPurchaseItem = purchaseItem;
                         // In price test group "b" the popup item's RealPrice is set to "64" and
-                        // the page's selected item gets Discount "35".
+                        // its Discount to "35".
                         if ("b".Equals(UserAccountHelper.ABQH360PriceTest))
                         {
                             x.SelectedPurchaseItem.RealPrice = "64";
-                            this.SelectedPurchaseItem.Discount = "35";
+                            x.SelectedPurchaseItem.Discount = "35";
                         }
                         PurchaseItem purchaseItem1 = x.SelectedPurchaseItem;
                         // Passes on the cached PayResult for the same StoreID, if any, so the
@@ -1492,7 +1480,7 @@ namespace EasyPay.ViewModel
                 return;
             }
             AnalysisServices.SendDataBuriedPoint("VIP购买成功");
-            BaseUserAccount userAccount = UserAccountHelper.DefaultAccount;
+            BaseUserAccount userAccount = (BaseUserAccount)UserAccountHelper.DefaultAccount;
             PrivilegeItem privilegeItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Key == purchaseItem.StoreID);
             // The amount is DigitalPrice times 100, cast to int, which drops any fraction; for
             // example 68.5 becomes 6850. A null VIPType is reported as 0.

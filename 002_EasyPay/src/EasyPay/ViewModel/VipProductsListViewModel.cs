@@ -10,12 +10,9 @@
  * handlers and may open a retention popup, and the one-to-one toggle swaps the plan list, with
  * PreviousProductsPurchaseItems keeping the standard list so it can be restored.
  */
-using CommonLibrary.Tools;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GoogleAnalysis.Shared;
-using CommonLibrary.Tools.Database;
 using HandyControl.Tools.Extension;
 using EasyPay.Enums;
 using EasyPay.Model;
@@ -23,18 +20,13 @@ using EasyPay.Properties;
 using EasyPay.Utils;
 using EasyPay.View;
 using EasyPay.View.Activity;
-using QRCoder;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Media.Animation;
 using HandyControl.Controls;
-using HandyControl.Data;
 using CommonLibrary.Enums;
-using CommonLibrary.Tools;
-using CouponsMg.Coupons;
 
 namespace EasyPay.ViewModel
 {
@@ -746,7 +738,7 @@ namespace EasyPay.ViewModel
             {
                 // Dispatcher.Invoke creates the dialog on the UI thread. GetResultAsync is not
                 // awaited, so this method returns as soon as the dialog is shown.
-                App.Current.Dispatcher.Invoke(
+                Application.Current.Dispatcher.Invoke(
                 () =>
                 {          
                     Dialog.Show(new LimitedBuyPermanentVipControl(), "VIPProductsControl").GetResultAsync<bool>();
@@ -787,7 +779,7 @@ namespace EasyPay.ViewModel
             // thread.
             await UserAccountHelper.DefaultAccount.GetUserInfo(true);
             Result = true;
-            App.Current.Dispatcher.Invoke(
+            Application.Current.Dispatcher.Invoke(
         () =>
         {
             ((BaseUserAccount)UserAccountHelper.DefaultAccount).IsHasShowVip = false;
@@ -877,7 +869,7 @@ namespace EasyPay.ViewModel
         {
             // Invoke runs the update on the UI thread and blocks the caller until it finishes,
             // because status events may be raised from other threads.
-            App.Current.Dispatcher.Invoke(
+            Application.Current.Dispatcher.Invoke(
                 () =>
                 {
 
@@ -903,7 +895,7 @@ namespace EasyPay.ViewModel
         public void GetPrivilegeMessage()
         {
             //获取优惠状态
-            App.Current.Dispatcher.Invoke(
+            Application.Current.Dispatcher.Invoke(
                 () =>
                 {
                     // GeneratePrivilege runs only on Suc, so Loading and Fail keep whatever lists

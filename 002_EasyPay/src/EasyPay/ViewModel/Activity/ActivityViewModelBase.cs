@@ -5,15 +5,12 @@
  * OpenVipView closes and then opens the purchase view under the same source label. The dialog host
  * must set CloseAction before a command fires, or the close does nothing.
  */
-using CouponsMg.Coupons;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Tools.Extension;
 using ZenveTor;
-using Newtonsoft.Json;
 using System;
 using System.Windows;
-using System.Windows.Interop;
 
 namespace EasyPay.ViewModel.Activity
 {

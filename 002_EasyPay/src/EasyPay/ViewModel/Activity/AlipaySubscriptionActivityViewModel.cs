@@ -2,10 +2,6 @@
  * Alipay subscription offer pop-up; whichever command closes it sets NewUserDiscountsRemindAgain
  * to true, whatever NotRemindAgain holds.
  */
-using CouponsMg.Coupons;
-using GalaSoft.MvvmLight;
-using System.Windows;
-using System.Windows.Interop;
 
 namespace EasyPay.ViewModel.Activity
 {

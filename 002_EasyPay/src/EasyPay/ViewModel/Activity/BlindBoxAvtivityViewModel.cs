@@ -3,10 +3,6 @@
  * command closes first, then opens the purchase view with isShow set to true instead of the base
  * default.
  */
-using CouponsMg.Coupons;
-using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Threading;
-using ZenveTor;
 using System.Windows;
 
 namespace EasyPay.ViewModel.Activity

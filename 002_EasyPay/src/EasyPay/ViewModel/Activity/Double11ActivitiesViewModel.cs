@@ -4,8 +4,6 @@
  * minutes and seconds into four two-digit strings for the view. Once the end time is past, the
  * tick calls the base Close. Closing saves NotRemindAgain as the VIP tip setting.
  */
-using CouponsMg.Coupons;
-using GalaSoft.MvvmLight;
 using System;
 using System.Windows.Threading;
 

@@ -5,12 +5,7 @@
  * NotRemindAgain as the LY618 VIP setting.
  */
 using CouponsMg.Coupons;
-using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
-using HandyControl.Tools.Extension;
-using ZenveTor;
 using System;
-using System.Windows;
 using System.Windows.Threading;
 
 namespace EasyPay.ViewModel.Activity

@@ -5,15 +5,9 @@
  * LimitedBuyPermanentVip setting. Once the deadline passes, the pop-up closes itself and stops
  * recalculating.
  */
-using CouponsMg.Coupons;
-using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Ioc;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Windows.Threading;
 using EasyPay.Utils;
-using GalaSoft.MvvmLight.Threading;
 
 namespace EasyPay.ViewModel.Activity
 {

@@ -8,35 +8,22 @@
  * per StoreID in PayItemInfos. Closing unsubscribes the handlers and may open a retention popup
  * seeded from that cache.
  */
-using CouponsMg.Coupons;
-using BDInterface;
 using CommonLibrary.Enums;
-using CommonLibrary.Tools;
-using Dsp;
 using EasyPay.Enums;
-using EasyPay.Exception;
-using EasyPay.Interfaces;
-using EasyPay.Manager;
 using EasyPay.Model;
-using EasyPay.Resources;
 using EasyPay.Utils;
 using EasyPay.View;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using GalaSoft.MvvmLight.Threading;
-using GoogleAnalysis;
 using GoogleAnalysis.Shared;
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
-using MinIOHelper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
 namespace EasyPay.ViewModel.ControlViewModel
@@ -387,11 +374,11 @@ namespace EasyPay.ViewModel.ControlViewModel
 
         /// <summary>
         /// Depends on both statuses, which is why both the privilege setter and the login setter
-        /// notify it. It shows while privileges are Wait or login is Loading.
+        /// notify it. It shows while privileges or login are Loading.
         /// </summary>
         public bool IsShowCircleProgress
         {
-            get { return this.GetPrivilegeStatus == PrivilegeStatus.Wait || this.UserLoginStatus == LoginStatus.Loading; }
+            get { return this.GetPrivilegeStatus == PrivilegeStatus.Loading || this.UserLoginStatus == LoginStatus.Loading; }
         }
 
         public bool IsShowReloading
@@ -578,7 +565,7 @@ namespace EasyPay.ViewModel.ControlViewModel
             await UserAccountHelper.DefaultAccount.GetUserInfo(true);
 
             this.Result = true;
-            App.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 ((BaseUserAccount)UserAccountHelper.DefaultAccount).IsHasShowVip = false;
 
@@ -657,7 +644,7 @@ namespace EasyPay.ViewModel.ControlViewModel
         /// </summary>
         public void GetLoginMessage()
         {
-            App.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 this.UserLoginStatus = UserAccountHelper.DefaultAccount.CurrentLoginStatus;
                 if (this.UserLoginStatus == LoginStatus.Suc && UserAccountHelper.DefaultAccount.User != null)
@@ -677,7 +664,7 @@ namespace EasyPay.ViewModel.ControlViewModel
         /// </summary>
         public void GetPrivilegeMessage()
         {
-            App.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 this.GetPrivilegeStatus = UserAccountHelper.DefaultAccount.CurrentLPrivilegeStatus;
                 if (this.GetPrivilegeStatus == PrivilegeStatus.Suc)
@@ -978,9 +965,9 @@ namespace EasyPay.ViewModel.ControlViewModel
         /// </summary>
         protected string GetI18NString(string i18NKey)
         {
-            if (!string.IsNullOrWhiteSpace(i18NKey) && App.Current.Resources.Contains(i18NKey))
+            if (!string.IsNullOrWhiteSpace(i18NKey) && Application.Current.Resources.Contains(i18NKey))
             {
-                return App.Current.Resources[i18NKey].ToString();
+                return Application.Current.Resources[i18NKey].ToString();
             }
             return null;
         }

@@ -9,16 +9,12 @@
  * window.
  */
 using EasyPay.Enums;
-using EasyPay.Extensions.WebAPIHelper;
 using EasyPay.Model;
 using EasyPay.View.Control;
-using EasyPay.Helper;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -8,8 +8,6 @@
  * per StoreID in PayItemInfos so they can be reused. OnClose detaches the handlers and may open a
  * retention popup.
  */
-using CommonLibrary;
-using CommonLibrary.Tools;
 using EasyPay.Model;
 using System;
 using System.Collections.Generic;
@@ -17,19 +15,16 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GoogleAnalysis.Shared;
 using CommonLibrary.Enums;
 using GalaSoft.MvvmLight.Messaging;
-using EasyPay.Extensions;
 using EasyPay.Properties;
 using EasyPay.Utils;
 using HandyControl.Controls;
 using EasyPay.View;
 using EasyPay.Enums;
 using HandyControl.Tools.Extension;
-using HandyControl;
 
 namespace EasyPay.ViewModel.ControlViewModel
 {

@@ -3,7 +3,6 @@
  * ConvertBack throws.
  */
 using EasyPay.Enums;
-using EasyPay.ViewModel.ControlViewModel;
 using System;
 using System.Globalization;
 using System.Windows.Data;

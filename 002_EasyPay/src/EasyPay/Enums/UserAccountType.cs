@@ -1,0 +1,11 @@
+namespace EasyPay.Enums
+{
+    /// <summary>
+    /// 帐户类型
+    /// </summary>
+    public enum UserAccountType
+    {
+        Nation,
+        Microsoft
+    }
+}

@@ -1,0 +1,10 @@
+namespace EasyPay.Enums
+{
+    /// <summary>
+    /// 当前会员类型
+    /// </summary>
+    public enum VipType
+    {
+        None
+    }
+}
