@@ -419,7 +419,7 @@ namespace EasyPay.ViewModel
         /// single coupon alone gives 75, 70 is returned; with no eligible coupon the original price
         /// comes back.
         /// </summary>
-        private double CaculateBestDiscountPrice(List<CouponsBaseModel> coupons, double price)
+        internal static double CaculateBestDiscountPrice(List<CouponsBaseModel> coupons, double price)
         {
             double discountPrice = price;
 

@@ -118,7 +118,7 @@ namespace EasyPay.ViewModel
         }
 
         /// <summary>
-        /// 用已领取的优惠券计算每个方案的实付价：可叠加券依次（先折扣后满减）与单张券中取最低价
+        /// 用已领取的优惠券计算每个方案的实付价（与挽留弹窗同一算法）
         /// </summary>
         protected void UpdateProductDiscountInformation()
         {
@@ -126,15 +126,11 @@ namespace EasyPay.ViewModel
             {
                 var price = item.DigitalDisplayPrice;
                 var coupons = price > 0 ? CouponsConfig.GetInstance().GetCoupons(price, item.VIPType, item.Key) : null;
-                var usable = coupons?.Where(c => c.ThresholdAmount <= price && c.IsPickedUp && !c.IsExpired).ToList();
-                if (usable == null || usable.Count == 0)
+                if (coupons == null || coupons.Count == 0)
                 {
                     continue;
                 }
-                var chained = usable.Where(c => c.IsStackable)
-                                    .OrderBy(c => c.CouponsType == CouponsType.FullReduction)
-                                    .Aggregate(price, (p, c) => c.CaculateDiscount(p));
-                var discountPrice = usable.Select(c => c.CaculateDiscount(price)).Append(chained).Min();
+                var discountPrice = KeepPopupViewModel.CaculateBestDiscountPrice(coupons, price);
                 if (discountPrice != item.RealPrice.GetDoubleFromString())
                 {
                     item.RealPrice = discountPrice.ToString();
