@@ -102,12 +102,13 @@ namespace Config.Net
     }
 
     /// <summary>
-    /// Keys "A.B.C" live in section [A.B] as C; keys without a dot stand before any section.
+    /// Keys "A.B.C" live in section [A.B] as C; keys without a dot stand before any section. The
+    /// file is read once; each write rewrites it.
     /// </summary>
     internal class IniFileStore : IConfigStore
     {
         private readonly string _path;
-        private readonly object _lock = new object();
+        private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
 
         public IniFileStore(string path)
         {
@@ -117,24 +118,37 @@ namespace Config.Net
             {
                 File.WriteAllText(path, "");
             }
+            string section = "";
+            foreach (string raw in File.ReadAllLines(path))
+            {
+                string line = raw.Trim();
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    section = line.Substring(1, line.Length - 2) + ".";
+                }
+                else if (line.Contains("=") && !line.StartsWith(";"))
+                {
+                    int eq = line.IndexOf('=');
+                    _values[(section == "." ? "" : section) + line.Substring(0, eq).Trim()] = line.Substring(eq + 1);
+                }
+            }
         }
 
         public string Read(string key)
         {
-            lock (_lock)
+            lock (_values)
             {
-                Load().TryGetValue(key, out string value);
+                _values.TryGetValue(key, out string value);
                 return value;
             }
         }
 
         public void Write(string key, string value)
         {
-            lock (_lock)
+            lock (_values)
             {
-                Dictionary<string, string> values = Load();
-                values[key] = value;
-                IEnumerable<string> lines = values.GroupBy(p => SectionOf(p.Key)).OrderBy(g => g.Key)
+                _values[key] = value;
+                IEnumerable<string> lines = _values.GroupBy(p => SectionOf(p.Key)).OrderBy(g => g.Key)
                     .SelectMany(g => (g.Key == "" ? new string[0] : new[] { "[" + g.Key + "]" })
                         .Concat(g.Select(p => p.Key.Substring(p.Key.LastIndexOf('.') + 1) + "=" + p.Value)));
                 File.WriteAllLines(_path, lines);
@@ -145,26 +159,6 @@ namespace Config.Net
         {
             int dot = key.LastIndexOf('.');
             return dot < 0 ? "" : key.Substring(0, dot);
-        }
-
-        private Dictionary<string, string> Load()
-        {
-            Dictionary<string, string> values = new Dictionary<string, string>();
-            string section = "";
-            foreach (string raw in File.ReadAllLines(_path))
-            {
-                string line = raw.Trim();
-                if (line.StartsWith("[") && line.EndsWith("]"))
-                {
-                    section = line.Substring(1, line.Length - 2) + ".";
-                }
-                else if (line.Contains("=") && !line.StartsWith(";"))
-                {
-                    int eq = line.IndexOf('=');
-                    values[(section == "." ? "" : section) + line.Substring(0, eq).Trim()] = line.Substring(eq + 1);
-                }
-            }
-            return values;
         }
     }
 
