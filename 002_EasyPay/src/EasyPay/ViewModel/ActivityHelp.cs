@@ -29,12 +29,12 @@ namespace EasyPay.ViewModel
         public static double GroupA618_ThresholdAmount => Get618Coupon()?.ThresholdAmount ?? double.MaxValue;
 
         /// <summary>
-        /// 当前分组可用的 618 券：A 组满减券，B 组折扣券，C 组任意 618 券
+        /// 当前分组仍可展示的 618 券：A 组满减券，B 组折扣券，C 组任意 618 券，其他分组无券
         /// </summary>
         private static CouponsBaseModel Get618Coupon()
         {
-            return CouponsConfig.GetInstance().CouponsModels.FirstOrDefault(c => c.ActivityType == ActivityEnum.LY618_Ordinary
-                && (Is618ActivityGroupA ? c is FullReductionCouponsModel : !Is618ActivityGroupB || c is DiscountCouponsModel));
+            return CouponsConfig.GetInstance().CouponsModels.FirstOrDefault(c => c.ActivityType == ActivityEnum.LY618_Ordinary && c.CanBeShown
+                && (Is618ActivityGroupA ? c is FullReductionCouponsModel : Is618ActivityGroupB ? c is DiscountCouponsModel : Is618ActivityGroupC));
         }
 
         public static void ShowActivitiesView(ActivityEnum activity, string token)
@@ -56,8 +56,8 @@ namespace EasyPay.ViewModel
                     break;
                 case ActivityEnum.Double11:
                 case ActivityEnum.Double12:
-                    // 倒计时到该活动优惠券的领取截止时间
-                    var activityCoupon = CouponsConfig.GetInstance().CouponsModels.FirstOrDefault(c => c.ActivityType == activity);
+                    // 倒计时到该活动仍可展示的优惠券的领取截止时间
+                    var activityCoupon = CouponsConfig.GetInstance().CouponsModels.FirstOrDefault(c => c.ActivityType == activity && c.CanBeShown);
                     if (activityCoupon != null && !Config.VipTipNotRemindAgain)
                     {
                         Dialog.Show(new Double11ActivitiesControl { DataContext = new Double11ActivitiesViewModel(activityCoupon.AvaliablePickUpEndTime, activity) }, token).GetResultAsync<bool>();

@@ -45,6 +45,10 @@ namespace EasyPay.ViewModel
             set
             {
                 Set("SelectedPurchaseItem", ref selectedPurchaseItem, value);
+                RaisePropertyChanged("Titile");
+                RaisePropertyChanged("PurchaseItemTitile");
+                RaisePropertyChanged("PurchaseItemDes");
+                RaisePropertyChanged("ProductName");
                 // Changing the item only refreshes CouponsModels; its price and discount are
                 // recomputed when CouponsConfig raises CouponsStatusChanged.
                 UpdateCouponsForSelectedPurchaseItem(value);

@@ -118,7 +118,7 @@ namespace EasyPay.ViewModel
         }
 
         /// <summary>
-        /// 用已领取的优惠券计算每个方案的实付价（与挽留弹窗同一算法）
+        /// 用已领取的优惠券计算每个方案的实付价（与挽留弹窗同一算法），并写入下单用的会员权益价格
         /// </summary>
         protected void UpdateProductDiscountInformation()
         {
@@ -135,6 +135,7 @@ namespace EasyPay.ViewModel
                 {
                     item.RealPrice = discountPrice.ToString();
                     item.Discount = (price - discountPrice).ToString();
+                    UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Key == item.StoreID).DigitalPrice = discountPrice;
                     OnProductPriceChanged(item);
                 }
             }
