@@ -10,6 +10,9 @@ using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
+// One test moves the process's local time zone, which every DateTime.Now below reads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace EasyPay.Tests
 {
     public class UserInfoTests
@@ -48,6 +51,24 @@ namespace EasyPay.Tests
             Assert.Equal(32, model.noncestr.Length);
             Assert.Equal(expected, model.sign);
         }
+
+        [Fact]
+        public void TimestampIsUnixTimeInAnyLocalZone()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var model = LantanexJsonModel.GetPriceItemModel(new[] { "0403" });
+                Assert.InRange(long.Parse(model.timestamp) - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -2, 2);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
     }
 
     public class GetPriceConfigHelperTests
@@ -83,6 +104,21 @@ namespace EasyPay.Tests
             Assert.InRange((coupon.ExpireDate - DateTime.Now).TotalMinutes, 59, 60);
             coupon.PickUp();
             Assert.InRange((coupon.ExpireDate - DateTime.Now).TotalMinutes, 59, 60);
+            coupon.EffectiveDate = new DateTime(2026, 5, 6, 7, 0, 0);
+            Assert.Equal(new DateTime(2026, 5, 6, 8, 0, 0), coupon.ExpireDate);
+        }
+
+        [Fact]
+        public void PickedUpCouponStaysShownAfterPickupWindowUntilExpiry()
+        {
+            var coupon = new FullReductionCouponsModel { CouponDeadline = CouponDeadlineType.SpecifyDate, AvaliablePickUpStartTime = DateTime.Now.AddHours(-2) };
+            coupon.AvaliablePickUpEndTime = DateTime.Now.AddHours(-1);
+            coupon.IsPickedUp = true;
+            coupon.ExpireDate = DateTime.Now.AddHours(1);
+            // The countdown that runs after the shown state reads the A/B group from the account
+            // helper, whose WPF-typed members cannot load under Mono; the shown state is set before.
+            Record.Exception(() => coupon.CheckCouponsState());
+            Assert.True(coupon.CanBeShown);
         }
     }
 
@@ -103,6 +139,13 @@ namespace EasyPay.Tests
             Assert.False(config.IsNewUser());
             var reloaded = SettingConfig.InitialConfig();
             Assert.Equal((3, 2), (reloaded.LaunchTimes, reloaded.LaunchDays));
+            // A file left only in the older Documents folder is moved to AppData and read.
+            string appDataFile = System.IO.Directory.GetFiles(dir, SettingConfig.FreeConfigName, System.IO.SearchOption.AllDirectories).Single();
+            SettingConfig.MyDocumentsPath = System.IO.Path.Combine(dir, "Documents") + "\\";
+            System.IO.Directory.CreateDirectory(SettingConfig.MyDocumentsPath);
+            System.IO.File.Move(appDataFile, SettingConfig.MyDocumentsPath + SettingConfig.FreeConfigName);
+            var migrated = SettingConfig.InitialConfig();
+            Assert.Equal((3, 2), (migrated.LaunchTimes, migrated.LaunchDays));
             System.IO.Directory.Delete(dir, true);
         }
     }

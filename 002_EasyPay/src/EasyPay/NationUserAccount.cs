@@ -107,8 +107,8 @@ namespace EasyPay
                 resp.ContentType = @"application/json";
             };
             WechatLoginJsonModel SucUserKey = restClient.Get<WechatLoginJsonModel>(request).Data;
-            UserKey = SucUserKey.openid;
-            return true;
+            UserKey = SucUserKey?.openid;
+            return UserKey != null;
         }
         #endregion
 
@@ -669,7 +669,7 @@ namespace EasyPay
         public string GetAlipayDirectSigningPlayCode(AlipaySigningConfigModel configModel)
         {
             AlipayDirectSigningModel alipayDirectSigningModel = AlipayDirectSigningModel.GetAlipayDirectSigningModel(UserAccountHelper.DefaultAccount.User.UserName, accessToken, UserAccountHelper.FirstLaunchTime, configModel);
-            RestRequest restRequest = new RestRequest("http://pay.payservice.example/appPay/api/alipay/order/pageSign", Method.POST, DataFormat.Json);
+            RestRequest restRequest = new RestRequest("https://pay.payservice.example/appPay/api/alipay/order/pageSign", Method.POST, DataFormat.Json);
             restRequest.AddJsonBody(alipayDirectSigningModel);
             var restResponse = restClient.Post<AlipaySigningJsonModel>(restRequest);
             if (IsResultOK(restResponse))
@@ -687,7 +687,7 @@ namespace EasyPay
         public string GetAlipaySigningCode(AlipaySigningConfigModel configModel)
         {
             AlipaySigningModel alipaySigningModel = AlipaySigningModel.GetAlipaySigningModel(UserAccountHelper.DefaultAccount.User.UserName, accessToken, UserAccountHelper.FirstLaunchTime, configModel);
-            RestRequest restRequest = new RestRequest("http://pay.payservice.example/appPay/api/alipay/order/generateSignOfFirstPay", Method.POST, DataFormat.Json);
+            RestRequest restRequest = new RestRequest("https://pay.payservice.example/appPay/api/alipay/order/generateSignOfFirstPay", Method.POST, DataFormat.Json);
             restRequest.AddJsonBody(alipaySigningModel);
             var restResponse = restClient.Post<AlipaySigningJsonModel>(restRequest);
             if (IsResultOK(restResponse))

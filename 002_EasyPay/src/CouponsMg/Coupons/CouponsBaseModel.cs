@@ -100,7 +100,7 @@ namespace CouponsMg.Coupons
                 effectiveDate = value;
                 if (CouponDeadline == CouponDeadlineType.FixedTime)
                 {
-                    ExpireDate = DateTime.Now.AddHours((int)EffectivePeriodType);
+                    ExpireDate = effectiveDate.AddHours((int)EffectivePeriodType);
                 }
 
                 OnPropertyChanged(nameof(EffectiveDate));
@@ -467,7 +467,7 @@ namespace CouponsMg.Coupons
                 return;
             }
             var currentTime = DateTime.Now;
-            if (avaliablePickUpEndTime < currentTime)
+            if (!IsPickedUp && avaliablePickUpEndTime < currentTime)
             {
                 CanBeShown = false;
                 return;

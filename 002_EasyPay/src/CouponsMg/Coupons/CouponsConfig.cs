@@ -353,6 +353,7 @@ namespace CouponsMg.Coupons
                     {
                         try
                         {
+                            HaveChange = false;
                             Directory.CreateDirectory(CurrentPah);
                             XmlSerializer xmlSerializer = new XmlSerializer(typeof(CouponsConfig));
                             using (Stream stream = File.Create(ConfigFilePath))
@@ -361,11 +362,10 @@ namespace CouponsMg.Coupons
                             }
                             var encryptStr = MD5EncryptEx.Encrypt(File.ReadAllText(ConfigFilePath, Encoding.UTF8));
                             File.WriteAllText(ConfigFilePath, encryptStr);
-                            HaveChange = false;
                         }
                         catch (Exception)
                         {
-
+                            HaveChange = true;
                         }
                     }
                     Thread.Sleep(1000);//避免无限循环造成线程一直占用
@@ -451,7 +451,7 @@ namespace CouponsMg.Coupons
                 {
                     System.Net.WebRequest wRequest = System.Net.WebRequest.Create(url);
                     wRequest.Timeout = 10000;
-                    System.Net.WebResponse wResponse = wRequest.GetResponse();
+                    using System.Net.WebResponse wResponse = wRequest.GetResponse();
                     System.IO.Stream stream = wResponse.GetResponseStream();
 
                     var encode = Encoding.UTF8;

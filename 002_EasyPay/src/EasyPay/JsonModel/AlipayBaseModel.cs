@@ -99,9 +99,9 @@ namespace EasyPay.JsonModel
 
         public string GetTimeStamp()
         {
-            // Seconds between local DateTime.Now and the Unix epoch; Convert.ToInt64 rounds the
+            // Seconds between DateTime.UtcNow and the Unix epoch; Convert.ToInt64 rounds the
             // fractional seconds to the nearest whole second.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds)
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds)
                 .ToString();
         }
         public string GetNoncestr()

@@ -109,9 +109,9 @@ namespace EasyPay.JsonModel
 
         public string GetTimeStamp()
         {
-            // Seconds between local DateTime.Now and the Unix epoch, rounded to the nearest whole
+            // Seconds between DateTime.UtcNow and the Unix epoch, rounded to the nearest whole
             // second by Convert.ToInt64.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds)
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds)
                 .ToString();
         }
         public string GetNoncestr()

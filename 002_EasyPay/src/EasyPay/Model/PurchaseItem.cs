@@ -2,10 +2,11 @@
  * One purchasable membership plan bound to the UI. It carries the prices and the texts derived
  * from them: a per-day slogan, a tip and a 618 activity slogan. Setting RealPrice or VIPType
  * recomputes the slogan, VIPType also updates the tip, and both raise PropertyChanged so bindings
- * refresh. Instances built under A/B value "b" subscribe to one static DispatcherTimer. On each
- * tick, DoubleEleven items split the time left until one day after FirstVisitVipTime into
- * two-digit fields. When that moment passes, the timer stops for every item and
- * GeneratePrivilegeCallback runs. CompareTo sorts by actual price, lowest first.
+ * refresh. Instances built under A/B value "b" while the offer is open subscribe to one static
+ * DispatcherTimer. On each tick, DoubleEleven items split the time left until one day after
+ * FirstVisitVipTime into two-digit fields; other items unsubscribe. When that moment passes, the
+ * timer stops for every item and GeneratePrivilegeCallback runs. CompareTo sorts by actual price,
+ * lowest first.
  */
 using CommonLibrary.Enums;
 using CommonLibrary.Tools;
@@ -28,8 +29,7 @@ namespace EasyPay.Model
         }
 
         /// <summary>
-        /// Per instance; once false, this item ignores further ticks even though it stays
-        /// subscribed to the shared timer.
+        /// Per instance; once false, this item ignores further ticks and leaves the shared timer.
         /// </summary>
         private bool isTimerActive = true;
         /// <summary>
@@ -54,24 +54,24 @@ namespace EasyPay.Model
         public QRCodeModel QRCodeInfo { get; set; } = new QRCodeModel();
 
         /// <summary>
-        /// The handler is attached on every construction in group "b". The timer is started only
-        /// while the offer window is still open; after it closes, nothing starts the shared timer
-        /// from here.
+        /// In group "b" the handler is attached and the timer started only while the offer window
+        /// is still open; after it closes, nothing starts the shared timer from here.
         /// </summary>
         public PurchaseItem()
         {
            if ("b".Equals(UserAccountHelper.ABIsLimitedTimeBuyPermanentVip))
             {
-                _dispatcherTimer.Tick += DispatcherTimer_Tick;
                 if (DateTime.Now <= limitedBuyPermanentVipEnd)
                 {
+                    _dispatcherTimer.Tick += DispatcherTimer_Tick;
                     _dispatcherTimer.Start();
                 }
             }
         }
         /// <summary>
         /// Every subscribed item receives each tick; only items whose VIPType is DoubleEleven
-        /// update their countdown.
+        /// update their countdown, and every other item unsubscribes, so the static timer does not
+        /// keep it alive.
         /// </summary>
         private void DispatcherTimer_Tick(object sender, EventArgs e)
         {
@@ -80,8 +80,10 @@ namespace EasyPay.Model
                 if (VIPType == (int)SchemeVipType.DoubleEleven)
                 {
                     CaculateRemaindTime();
+                    return;
                 }
             }
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
         }
 
         /// <summary>
@@ -100,6 +102,7 @@ namespace EasyPay.Model
             if (DateTime.Now >= limitedBuyPermanentVipEnd)
             {
                 isTimerActive = false;
+                _dispatcherTimer.Tick -= DispatcherTimer_Tick;
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {

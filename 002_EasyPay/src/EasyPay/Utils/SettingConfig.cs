@@ -203,12 +203,14 @@ namespace EasyPay.Utils
         /// <returns></returns>
         private static SettingConfig GetDefaultSettingConfig()
         {
-            // The AppData folder is created on both paths, so the File.Create below has a folder
-            // to write to.
+            // A file from the older Documents location is moved into AppData and read from there;
+            // otherwise the AppData folder is created, so the File.Create below has a folder to
+            // write to.
             if (File.Exists(MyDocumentsPath + FreeConfigName))
             {
                 Directory.CreateDirectory(AppDataPath);
                 File.Move(MyDocumentsPath + FreeConfigName, AppDataPath + FreeConfigName);
+                return InitialConfig();
             }
             else
             {

@@ -338,11 +338,7 @@ namespace EasyPay.ViewModel
             // again, so a change reported by the singleton is reflected in the list and the price
             // alike.
             var config = CouponsConfig.GetInstance();
-            config.CouponsStatusChanged += () =>
-            {
-                UpdateCouponsForSelectedPurchaseItem(SelectedPurchaseItem);
-                UpdateProductDiscountInformation();
-            }; 
+            config.CouponsStatusChanged += CouponsConfig_CouponsStatusChanged;
             CouponsPickupCmd = new RelayCommand<CouponsBaseModel>(PickupCoupons, CanPickupCoupons);
             LoadCommand = new RelayCommand(OnLoaded);
             OnCloseCommand = new RelayCommand(OnClose);
@@ -350,6 +346,16 @@ namespace EasyPay.ViewModel
             AliPayCommand = new RelayCommand(OnAliPay);
             WechatCommand = new RelayCommand(OnWechat);
             
+        }
+
+        /// <summary>
+        /// Detached from the singleton whenever the popup closes, so a closed popup no longer
+        /// reprices or starts purchases.
+        /// </summary>
+        private void CouponsConfig_CouponsStatusChanged()
+        {
+            UpdateCouponsForSelectedPurchaseItem(SelectedPurchaseItem);
+            UpdateProductDiscountInformation();
         }
 
         /// <summary>
@@ -512,6 +518,7 @@ namespace EasyPay.ViewModel
                                                  bool isRenewal, string purchaseContent)
         {
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            CouponsConfig.GetInstance().CouponsStatusChanged -= CouponsConfig_CouponsStatusChanged;
             CloseAction();
         }
 
@@ -520,8 +527,8 @@ namespace EasyPay.ViewModel
 
         /// <summary>
         /// The analytics event is sent and the setting saved before closing; both account handlers
-        /// are detached after CloseAction so the closed popup no longer reacts to login or purchase
-        /// events.
+        /// and the coupon handler are detached after CloseAction so the closed popup no longer
+        /// reacts to login, purchase or coupon events.
         /// </summary>
         private async void OnClose()
         {
@@ -537,6 +544,7 @@ namespace EasyPay.ViewModel
             CloseAction?.Invoke();
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            CouponsConfig.GetInstance().CouponsStatusChanged -= CouponsConfig_CouponsStatusChanged;
             if ((UserAccountHelper.DefaultAccount.User == null || !UserAccountHelper.DefaultAccount.User.IsVIP))
             {
                 if (UserAccountHelper.IsPutPlatform
@@ -585,11 +593,14 @@ namespace EasyPay.ViewModel
                 if (cught)
                 {
                     // A forever VIP closes the popup with Result true; any other logged-in user
-                    // gets the price and QR code refreshed through PriceSelectionChange.
+                    // gets the price and a fresh QR code through PriceSelectionChange, since
+                    // the shared QR cache is cleared for the new account.
+                    UserAccountHelper.ListQRCode.Clear();
                     if (UserLoginStatus == LoginStatus.Suc && UserAccountHelper.DefaultAccount.User != null &&
                         UserAccountHelper.DefaultAccount.User.IsForeverVIP)
                     {
                         Result = true;
+                        CouponsConfig.GetInstance().CouponsStatusChanged -= CouponsConfig_CouponsStatusChanged;
                         CloseAction?.Invoke();
                     }
                     else

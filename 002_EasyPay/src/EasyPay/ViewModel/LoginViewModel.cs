@@ -229,6 +229,7 @@ namespace EasyPay.ViewModel
                 // The logout task is discarded, so the dialog closes without waiting for it and
                 // Result keeps its current value.
                 _ = UserAccountHelper.DefaultAccount.UserLogoutAsync();
+                UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
                 CloseAction?.Invoke();
             }
         }
@@ -252,6 +253,7 @@ namespace EasyPay.ViewModel
         {
             // Close is the only path in this class that sets Result to true.
             Result = true;
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
             CloseAction?.Invoke();
         }
     }

@@ -638,12 +638,15 @@ namespace EasyPay.ViewModel
 
         /// <summary>
         /// All purchase details are ignored; any VipPurchased event closes the page. It
-        /// unsubscribes itself first so a second event cannot close it again through this handler.
+        /// unsubscribes itself first so a second event cannot close it again through this handler,
+        /// and detaches the status handlers of the closed page.
         /// </summary>
         private void DefaultAccount_VipPurchased(int amount, string unit, int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
             UserAccountHelper.DefaultAccount.IsHasShowVip = false;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
             this.CloseAction();
         }
 
@@ -696,7 +699,6 @@ namespace EasyPay.ViewModel
                     {
                         // Clearing the shared QR cache forces DoPurchase to request a fresh code
                         // for the newly logged-in account instead of reusing one created earlier.
-                        // Only this auto-login branch clears it.
                         UserAccountHelper.ListQRCode.Clear();
                         this.DoPurchase();
                     }
@@ -712,6 +714,7 @@ namespace EasyPay.ViewModel
                         })).GetResultAsync<bool>();
                     if (this.IsReadyToBuy || result)
                     {
+                        UserAccountHelper.ListQRCode.Clear();
                         this.DoPurchase();
                     }
                 }
@@ -1615,7 +1618,7 @@ namespace EasyPay.ViewModel
                     {
                         // The retry looks up the privilege and applies the shown price again
                         // rather than reusing the first attempt's objects.
-                        ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(1)", "失败", payResult.ErrorMsg);
+                        ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(1)", "失败", payResult?.ErrorMsg);
 
                         ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "开始请求(2)", "", "");
 
@@ -1634,7 +1637,7 @@ namespace EasyPay.ViewModel
                         }
                         else
                         {
-                            ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(2)", "失败", payResult.ErrorMsg);
+                            ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(2)", "失败", payResult?.ErrorMsg);
                         }
                     }
 
@@ -1765,7 +1768,7 @@ namespace EasyPay.ViewModel
                     }
                     else
                     {
-                        ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(1)", "失败", payResult.ErrorMsg);
+                        ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(1)", "失败", payResult?.ErrorMsg);
 
                         ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "开始请求(2)", "", "");
 
@@ -1784,7 +1787,7 @@ namespace EasyPay.ViewModel
                         }
                         else
                         {
-                            ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(2)", "失败", payResult.ErrorMsg);
+                            ZenveTorManager.TrackCustomEventReport("获取二维码", "请求二维码", "请求失败(2)", "失败", payResult?.ErrorMsg);
                         }
                     }
 

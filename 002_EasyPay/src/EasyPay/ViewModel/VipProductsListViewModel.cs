@@ -383,12 +383,13 @@ namespace EasyPay.ViewModel
                 }
                 else
                 {
-                    // Any status other than Suc (Loading or Fail) clears the VIP flag and expiry
-                    // text, so a logout does not leave stale membership shown.
+                    // Any status other than Suc (Loading or Fail) clears the name, the VIP flag and
+                    // the expiry text, so a logout does not leave a stale user shown.
+                    userName = null;
                     IsUserVip = false;
                     ExpireDate = "";
                 }
-                // UserName is raised again because the non-Suc branch never calls its setter, so
+                // UserName is raised again because the non-Suc branch clears only its field, so
                 // without this the bindings would not re-read the placeholder after a logout.
                 RaisePropertyChanged("UserName");
                 RaisePropertyChanged("IsUserVip");
@@ -1518,7 +1519,8 @@ namespace EasyPay.ViewModel
         {
             // The position of the current selection is taken before the lists are swapped, so the
             // same slot is selected in the new list; for example, the second-priced plan stays the
-            // second one.
+            // second one. A slot past the end of a shorter list selects its last plan, and no
+            // selection selects the first.
             int index = ProductsPurchaseItems.IndexOf(SelectedPurchaseItem);
             if (IsCheckedOneToOneServer)
             {
@@ -1545,7 +1547,7 @@ namespace EasyPay.ViewModel
                     ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.Where(s => s.VIPType != 24));
                 }
                 RaisePropertyChanged("ProductsPurchaseItems");
-                SelectedPurchaseItem = ProductsPurchaseItems[index];
+                SelectedPurchaseItem = ProductsPurchaseItems[Math.Min(Math.Max(index, 0), ProductsPurchaseItems.Count - 1)];
             }
             else
             {
@@ -1553,7 +1555,7 @@ namespace EasyPay.ViewModel
                 // same instance and keeps its selection order.
                 ProductsPurchaseItems = PreviousProductsPurchaseItems;
                 RaisePropertyChanged("ProductsPurchaseItems");
-                SelectedPurchaseItem = ProductsPurchaseItems[index];
+                SelectedPurchaseItem = ProductsPurchaseItems[Math.Min(Math.Max(index, 0), ProductsPurchaseItems.Count - 1)];
             }    
             // Runs after either list swap so the discount information matches the newly selected
             // plan.

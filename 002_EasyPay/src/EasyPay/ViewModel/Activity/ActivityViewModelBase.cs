@@ -82,8 +82,8 @@ namespace EasyPay.ViewModel.Activity
 
         /// <summary>
         /// Maps the activity to the label used for analytics and the purchase view, for example
-        /// Double11 gives "双十一活动"; any value without a case, such as AlipaySubscription, gives
-        /// "未知".
+        /// Double11 gives "双十一活动"; any value without a case, such as AnniversaryCelebration,
+        /// gives "未知".
         /// </summary>
         private string GetPurchaseSource(ActivityEnum activityEnum)
         {
@@ -95,7 +95,7 @@ namespace EasyPay.ViewModel.Activity
                     return "双十一活动";
                 case ActivityEnum.Double12:
                     return "双十二活动";
-                case ActivityEnum.AnniversaryCelebration:
+                case ActivityEnum.AlipaySubscription:
                     return "支付宝订阅活动";
                 case ActivityEnum.LY618_BlindBox:
                     return "联运618盲盒活动";

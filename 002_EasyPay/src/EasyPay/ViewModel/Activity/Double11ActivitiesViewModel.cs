@@ -2,7 +2,7 @@
  * Double-eleven style offer pop-up with a live countdown to an end time passed in by the caller.
  * Every instance hooks the class-wide timer, and each tick recomputes the remaining days, hours,
  * minutes and seconds into four two-digit strings for the view. Once the end time is past, the
- * tick calls the base Close. Closing saves NotRemindAgain as the VIP tip setting.
+ * tick calls Close. Closing unhooks the timer and saves NotRemindAgain as the VIP tip setting.
  */
 using System;
 using System.Windows.Threading;
@@ -93,6 +93,16 @@ namespace EasyPay.ViewModel.Activity
         {
             CaculateRemaindTime();
         }
+
+        /// <summary>
+        /// Leaves the shared timer before closing, so a closed pop-up is neither kept alive nor
+        /// ticked again.
+        /// </summary>
+        protected override void Close()
+        {
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
+            base.Close();
+        }
         /// <summary>
         /// Worked example: 2 days 5:07:09.4 left gives "02", "05", "07", "09". D2 sets only a
         /// minimum width, so 120 days shows "120"; milliseconds are computed but not shown.
@@ -103,6 +113,7 @@ namespace EasyPay.ViewModel.Activity
             if (double11ActivitiesEnd < starDate)
             {
                 this.Close();
+                return;
             }
 
 

@@ -1,8 +1,8 @@
 /*
  * 618 offer pop-up built from a coupon. The constructor picks the text shown for the user's test
  * group, and a class-wide timer counts down to the coupon's pick-up end time as days, hours,
- * minutes and seconds. When that time passes, each tick calls the base Close, which saves
- * NotRemindAgain as the LY618 VIP setting.
+ * minutes and seconds. When that time passes, the tick calls Close, which unhooks the timer and
+ * saves NotRemindAgain as the LY618 VIP setting.
  */
 using CouponsMg.Coupons;
 using System;
@@ -112,6 +112,16 @@ namespace EasyPay.ViewModel.Activity
         {
             CaculateRemaindTime();
         }
+
+        /// <summary>
+        /// Leaves the shared timer before closing, so a closed pop-up is neither kept alive nor
+        /// ticked again.
+        /// </summary>
+        protected override void Close()
+        {
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
+            base.Close();
+        }
         /// <summary>
         /// Example: 1 day 3:04:05 left gives "01", "03", "04", "05"; milliseconds are computed but
         /// not shown, and the setters skip notification when the text has not changed.
@@ -122,6 +132,7 @@ namespace EasyPay.ViewModel.Activity
             if (double11ActivitiesEnd < starDate)
             {
                 this.Close();
+                return;
             }
 
 

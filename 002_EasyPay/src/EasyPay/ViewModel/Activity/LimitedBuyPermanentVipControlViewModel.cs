@@ -124,6 +124,16 @@ namespace EasyPay.ViewModel.Activity
                 CaculateRemaindTime();
             }
         }
+
+        /// <summary>
+        /// Leaves the shared timer before closing, so a closed pop-up is neither kept alive nor
+        /// ticked again.
+        /// </summary>
+        protected override void Close()
+        {
+            _dispatcherTimer.Tick -= DispatcherTimer_Tick;
+            base.Close();
+        }
         /// <summary>
         /// Days are dropped: while the first visit lies in the past, the span to a deadline one day
         /// later stays under a day. Example: 3:25:07.412 left gives "03", "25", "07", "412".

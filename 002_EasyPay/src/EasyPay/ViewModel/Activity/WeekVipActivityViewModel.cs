@@ -182,6 +182,7 @@ namespace EasyPay.ViewModel.Activity
 
         private void Close()
         {
+            UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
             CloseAction.Invoke();
         }
 

@@ -35,21 +35,21 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "Word转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
             // Every row in this group follows one pattern: UserAuthority holds the page-limit note
             // instead of a flag, SvipAuthority is "1", and of the four package columns only
-            // PDF2FileAuthority is "1".
+            // File2PDFAuthority is "1".
             AuthorityList.Add(new AuthorityModel()
             {
                 ServiceName = "Excel转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -58,8 +58,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "PPT转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -68,8 +68,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "图片转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -78,8 +78,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "TXT转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -88,8 +88,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "CAD转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -101,8 +101,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "CAJ转PDF",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "1",
-                File2PDFAuthority = "0",
+                PDF2FileAuthority = "0",
+                File2PDFAuthority = "1",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -113,12 +113,12 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "PDF转Word",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "0",
-                File2PDFAuthority = "1",
+                PDF2FileAuthority = "1",
+                File2PDFAuthority = "0",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
-            // Same pattern as the previous group, except that File2PDFAuthority is the single
+            // Same pattern as the previous group, except that PDF2FileAuthority is the single
             // package column set to "1". UserAuthority still carries the page-limit note rather
             // than a flag.
             AuthorityList.Add(new AuthorityModel()
@@ -126,8 +126,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "PDF转Excel",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "0",
-                File2PDFAuthority = "1",
+                PDF2FileAuthority = "1",
+                File2PDFAuthority = "0",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -136,8 +136,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "PDF转PPT",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "0",
-                File2PDFAuthority = "1",
+                PDF2FileAuthority = "1",
+                File2PDFAuthority = "0",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -146,8 +146,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "PDF转图片",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "0",
-                File2PDFAuthority = "1",
+                PDF2FileAuthority = "1",
+                File2PDFAuthority = "0",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });
@@ -156,8 +156,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                 ServiceName = "PDF转TXT",
                 UserAuthority = "有页数限制",
                 SvipAuthority = "1",
-                PDF2FileAuthority = "0",
-                File2PDFAuthority = "1",
+                PDF2FileAuthority = "1",
+                File2PDFAuthority = "0",
                 PDFOperAuthority = "0",
                 PDFEditAuthority = "0"
             });

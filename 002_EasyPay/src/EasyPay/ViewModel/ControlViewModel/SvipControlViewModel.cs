@@ -334,8 +334,9 @@ namespace EasyPay.ViewModel.ControlViewModel
                 }
                 else
                 {
-                    // Any status other than Suc clears the VIP flag and expiry text but keeps the
-                    // last UserName.
+                    // Any status other than Suc clears the name, the VIP flag and the expiry text,
+                    // so UserName shows the placeholder.
+                    this.userName = null;
                     this.IsUserVip = false;
                     this.ExpireDate = "";
                 }
@@ -519,6 +520,7 @@ namespace EasyPay.ViewModel.ControlViewModel
             this.GetPrivilegeMessage();
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged += DefaultAccount_CurrentLoginStatusChanged;
             UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged += DefaultAccount_CurrentPrivilegeStatusChanged;
+            UserAccountHelper.DefaultAccount.VipPurchased += DefaultAccount_VipPurchased;
 
             UserAccountHelper.StartTimer();
 
@@ -1091,9 +1093,10 @@ namespace EasyPay.ViewModel.ControlViewModel
         /// <summary>
         /// LY mode only. A cached result is reused only when the plan's real price is 0 or
         /// unparsable, or when the cached PayAmount equals that price. For example, a cached 68
-        /// with RealPrice "58" is discarded, and a new order is placed at 58.
+        /// with RealPrice "58" is discarded, and a new order is placed at 58. A failed order is
+        /// placed once more; a second failure shows the disconnect state.
         /// </summary>
-        public async void AggregatePayment()
+        public async void AggregatePayment(bool isRetry = false)
         {
             if (UserAccountHelper.IsEvritraLYMode)
             {
@@ -1133,8 +1136,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                         }
 
                         PayResult payResult = await UserAccountHelper.DefaultAccount.Purchase(privilegeItem);
-                        // A null or unsuccessful result skips ProcessResult and re-enters this
-                        // method, which places the order again until a successful result arrives.
+                        // A null or unsuccessful result re-enters this method once, which places the
+                        // order again; a second unsuccessful result goes to ProcessResult.
                         if (payResult != null && payResult.IsSuccess)
                         {
                             ProcessResult(payResult);
@@ -1142,9 +1145,14 @@ namespace EasyPay.ViewModel.ControlViewModel
 
                             this.IsShowProgressBar = false;
                         }
-                        else
+                        else if (!isRetry)
                         {
-                            AggregatePayment();
+                            AggregatePayment(true);
+                        }
+                        else if (payResult != null)
+                        {
+                            ProcessResult(payResult);
+                            this.IsShowProgressBar = false;
                         }
                     }
                     else
@@ -1156,9 +1164,14 @@ namespace EasyPay.ViewModel.ControlViewModel
 
                             this.IsShowProgressBar = false;
                         }
+                        else if (!isRetry)
+                        {
+                            AggregatePayment(true);
+                        }
                         else
                         {
-                            AggregatePayment();
+                            ProcessResult(payResult2);
+                            this.IsShowProgressBar = false;
                         }
                     }
                 }

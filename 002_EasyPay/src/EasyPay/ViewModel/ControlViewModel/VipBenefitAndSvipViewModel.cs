@@ -142,6 +142,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                 }
                 else
                 {
+                    userName = null;
                     IsUserVip = false;
                     ExpireDate = "";
                 }
@@ -284,6 +285,9 @@ namespace EasyPay.ViewModel.ControlViewModel
 
         private void OnClose()
         {
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
+            UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
             CloseAction?.Invoke();
         }
 
@@ -357,13 +361,15 @@ namespace EasyPay.ViewModel.ControlViewModel
         }
         /// <summary>
         /// All event arguments are ignored: any reported VIP purchase resets the shown flag,
-        /// unsubscribes this handler so it runs at most once for this instance, and closes the
-        /// window.
+        /// unsubscribes this handler so it runs at most once for this instance, detaches the status
+        /// handlers, and closes the window.
         /// </summary>
         private void DefaultAccount_VipPurchased(int amount, string unit, int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
             UserAccountHelper.DefaultAccount.IsHasShowVip = false;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
             this.CloseAction.Invoke();
         }
 

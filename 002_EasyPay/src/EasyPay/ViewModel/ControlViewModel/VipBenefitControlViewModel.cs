@@ -334,6 +334,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                 }
                 else
                 {
+                    userName = null;
                     IsUserVip = false;
                     ExpireDate = "";
                 }
@@ -601,6 +602,7 @@ namespace EasyPay.ViewModel.ControlViewModel
             // earlier.
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged += DefaultAccount_CurrentLoginStatusChanged;
             UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged += DefaultAccount_CurrentPrivilegeStatusChanged;
+            UserAccountHelper.DefaultAccount.VipPurchased += DefaultAccount_VipPurchased;
             UserAccountHelper.StartTimer();
             // Left on here; the payment methods switch it off once they have a result.
             IsShowProgressBar = true;
@@ -1097,7 +1099,7 @@ namespace EasyPay.ViewModel.ControlViewModel
         /// <summary>
         /// 聚合支付下单
         /// </summary>
-        public async void AggregatePayment()
+        public async void AggregatePayment(bool isRetry = false)
         {
             // PayChannel is set to the name of a fixed DataServicesPlatform value, and the pay
             // type is set before any order is requested.
@@ -1144,11 +1146,17 @@ namespace EasyPay.ViewModel.ControlViewModel
                     PurchaseOrder = payResult.PurchaseOrder;
                     IsShowProgressBar = false;
                 }
-                else
+                else if (!isRetry)
                 {
-                    // An unsuccessful or null result calls this method again, which repeats the
-                    // whole request. The progress bar stays on until a success.
-                    AggregatePayment();
+                    // An unsuccessful or null result calls this method once more, which repeats
+                    // the whole request; a second unsuccessful result goes to ProcessResult, which
+                    // shows the disconnect state.
+                    AggregatePayment(true);
+                }
+                else if (payResult != null)
+                {
+                    ProcessResult(payResult);
+                    IsShowProgressBar = false;
                 }
             }
         }
