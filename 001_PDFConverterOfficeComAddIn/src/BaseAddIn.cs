@@ -210,12 +210,13 @@ namespace PDFConverter.OfficeComAddIn
             }
             catch (FileNotFoundException)
             {
-                // Only a missing converter is reported; every other failure, including
-                // ArgumentException for an empty command, is ignored silently.
+                // A missing converter gets the "not installed" message; every other failure shows
+                // its own message.
                 MessageBox.Show(I18n.Get("MSG_PDFCONVERTER_UNSETUP", "未安装PDF编辑转换大师"), I18n.Get("ERROR", "错误"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, I18n.Get("ERROR", "错误"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }

@@ -166,7 +166,7 @@ namespace PDFConverter.OfficeComAddIn.Helpers
                 }
             }
 
-            return install_path;
+            return string.Empty;
         }
 
         /// <summary>

@@ -54,10 +54,8 @@ namespace PDFConverter.OfficeComAddIn.Helpers
 
         public static Image GetImage(string resourceName)
         {
-            using (var stream = GetResourceStream(resourceName))
-            {
-                return Image.FromStream(stream);
-            }
+            // The image reads its stream for as long as it lives, so the stream is left open.
+            return Image.FromStream(GetResourceStream(resourceName));
         }
     }
 }
