@@ -10,6 +10,7 @@ using CommonLibrary.Enums;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using ZenveTor;
+using ZenveTor.MsgModels;
 using ZenveTor.Utils;
 
 namespace ZenveTor.Tests
@@ -73,6 +74,16 @@ namespace ZenveTor.Tests
         }
 
         [Fact]
+        public void PurchaseIsUploadedWithContentAndSerialNoUnderTheirOwnKeys()
+        {
+            ZenveTorManager.ReportPurchase(PurchaseEventParamModel.PurchaseCategory.Vip, 2990, "CNY", "aio", "订单-1", true, "RegistVip", "OneYear");
+            var ep = WaitFor(m => (string)m["en"] == "purchase_event").Single()["ep"];
+            Assert.Equal("订单-1", (string)ep["purchase_order"]);
+            Assert.Equal("OneYear", (string)ep["Purchase_Content"]);
+            Assert.Equal(JTokenType.Integer, ep["SerialNo"].Type);
+        }
+
+        [Fact]
         public void RefusedEventIsStoredAndResentByNextPostClientButHealthIsNot()
         {
             Fail = true;
@@ -115,6 +126,8 @@ namespace ZenveTor.Tests
             public string Text { get; set; } = "x";
             public int Count { get; set; } = 7;
             public int? Size { get; set; }
+            public DateTime When { get; set; } = DateTime.Now;
+            public decimal? Price { get; set; }
         }
 
         [Fact]
@@ -122,7 +135,8 @@ namespace ZenveTor.Tests
         {
             var s = DataHandle.DicToObject<Settings>(new Dictionary<string, object>
             {
-                { "On", "on" }, { "One", "1" }, { "Yes", "yes" }, { "Text", "" }, { "Count", "" }, { "Size", "5" }
+                { "On", "on" }, { "One", "1" }, { "Yes", "yes" }, { "Text", "" }, { "Count", "" }, { "Size", "5" },
+                { "When", "" }, { "Price", "" }
             });
             Assert.True(s.On);
             Assert.True(s.One);
@@ -130,6 +144,8 @@ namespace ZenveTor.Tests
             Assert.Equal("", s.Text);
             Assert.Equal(0, s.Count);
             Assert.Equal(5, s.Size);
+            Assert.Equal(DateTime.MinValue, s.When);
+            Assert.Equal(0m, s.Price);
         }
     }
 }

@@ -232,10 +232,10 @@ namespace ZenveTor.MsgModels
         /// <summary>
         /// Month  OneWeek OneYear  Day
         /// </summary>
-        [JsonProperty("SerialNo")]
+        [JsonProperty("Purchase_Content")]
         public string PurchaseContent { get; set; }
 
-        [JsonProperty("Purchase_Content")]
+        [JsonProperty("SerialNo")]
         public int SerialNo { get; set; }
 
         /// <summary>

@@ -33,9 +33,9 @@ namespace ZenveTor.Utils
         }
         /// <summary>
         /// Builds a T by matching public property names to dictionary keys, reading each matched
-        /// value as a string. An empty value becomes a per-type default ("", false, 0m or boxed int
-        /// 0). Anything else goes through Convert.ChangeType, e.g. "42" for an int property gives
-        /// 42.
+        /// value as a string. An empty or null value becomes a per-type default ("", false, 0m or
+        /// the default of the value type, nullable ones included). Anything else goes through
+        /// Convert.ChangeType, e.g. "42" for an int property gives 42.
         /// </summary>
         public static T DicToObject<T>(Dictionary<string, object> dic) where T : new()
         {
@@ -48,7 +48,7 @@ namespace ZenveTor.Utils
             {
                 if (dic.ContainsKey(p.Name))
                 {
-                    tmp = (string)dic[p.Name];
+                    tmp = (string)dic[p.Name] ?? string.Empty;
                     object withvalue;
                     if (p.PropertyType.Name.Equals("String"))
                     {
@@ -67,7 +67,10 @@ namespace ZenveTor.Utils
                     }
                     else
                     {
-                        withvalue = 0;
+                        // The default of the (underlying) value type, e.g. 0L for long or long?,
+                        // 0.0 for double and DateTime.MinValue for DateTime.
+                        var valueType = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+                        withvalue = valueType.IsValueType ? Activator.CreateInstance(valueType) : 0;
                     }
 
                     if (p.PropertyType.IsGenericType == false)
@@ -79,6 +82,12 @@ namespace ZenveTor.Utils
                         // Nullable properties convert to their underlying type, so "5" for an int?
                         // property gives 5.
                         ret = string.IsNullOrEmpty(tmp) ? withvalue : Convert.ChangeType(tmp, Nullable.GetUnderlyingType(p.PropertyType));
+                    }
+                    else
+                    {
+                        // Other generic types (List<T> and the like) cannot be read from a string,
+                        // so the property keeps its value.
+                        continue;
                     }
                     p.SetValue(t, ret, null);
                 }

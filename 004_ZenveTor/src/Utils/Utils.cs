@@ -221,9 +221,10 @@ namespace ZenveTor.Utils
 
         /// <summary>
         /// Stored messages are queued as ReSend before the worker starts, so they go out ahead of
-        /// any new event, then VIP changes are wired to ChangeVip. If any step throws, for example
-        /// on a stored string that fails to deserialize, the later steps are skipped and the
-        /// exception goes to ReportException.
+        /// any new event, then VIP changes are wired to ChangeVip. If reading them throws, for
+        /// example on a stored string that fails to deserialize, the rest are not queued and the
+        /// exception goes to ExceptionAction (ReportException would build this client again
+        /// through Instance); the worker and the VIP wiring still start.
         /// </summary>
         public PostClient()
         {
@@ -241,14 +242,14 @@ namespace ZenveTor.Utils
                         }
                     }
                 }
-                postThread = new Thread(this.PostJsonString) { IsBackground = true ,Name="PostThread"};
-                postThread.Start();
-                Messenger.Default.Register<bool>(this, "TrackVip", this.ChangeUserInfoVip);
             }
             catch (Exception e)
             {
-                ZenveTorManager.ReportException(e);
+                ZenveTorManager.ExceptionAction?.Invoke(e);
             }
+            postThread = new Thread(this.PostJsonString) { IsBackground = true ,Name="PostThread"};
+            postThread.Start();
+            Messenger.Default.Register<bool>(this, "TrackVip", this.ChangeUserInfoVip);
 
         }
         public void ChangeUserInfoVip(bool isVip)
@@ -502,7 +503,7 @@ namespace ZenveTor.Utils
         {
             try
             {
-                var file = new FileStream(filePath, FileMode.Create);
+                using var file = new FileStream(filePath, FileMode.Create);
                 //缓存要写入文本的内容  
                 byte[] buffer = Encoding.Default.GetBytes(txtConteng);
                 //开始写入  
@@ -584,10 +585,11 @@ namespace ZenveTor.Utils
         public T ReadByWMI<T>(string wmiScope, string wmiObjName, string wmiObjProperty,
             string condition = null)
         {
-            // Builds the WQL by plain concatenation, with wmiScope passed as the searcher's
-            // namespace scope. Returns the first non-null value of wmiObjProperty cast to T, or
-            // default(T) when none has one. The cast unboxes, so T must match the value's runtime
-            // type exactly, such as string for a serial number, or InvalidCastException is thrown.
+            // Builds the WQL by plain concatenation and queries the default namespace
+            // (root\cimv2); wmiScope only names the value. Returns the first non-null value of
+            // wmiObjProperty cast to T, or default(T) when none has one. The cast unboxes, so T
+            // must match the value's runtime type exactly, such as string for a serial number, or
+            // InvalidCastException is thrown.
             string str;
             if (string.IsNullOrWhiteSpace(condition))
             {
@@ -597,8 +599,8 @@ namespace ZenveTor.Utils
             {
                 str = "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
             }
-            var wmiSelect2 = new ManagementObjectSearcher(wmiScope, str);
-            var results = wmiSelect2.Get();
+            using var wmiSelect2 = new ManagementObjectSearcher(str);
+            using var results = wmiSelect2.Get();
             T value = default(T);
             foreach (ManagementObject info in results)
             {
@@ -609,6 +611,7 @@ namespace ZenveTor.Utils
                     info.Dispose();
                     return value;
                 }
+                info.Dispose();
             }
             return value;
         }
