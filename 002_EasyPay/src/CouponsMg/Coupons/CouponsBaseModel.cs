@@ -467,7 +467,7 @@ namespace CouponsMg.Coupons
                 return;
             }
             var currentTime = DateTime.Now;
-            if (!IsPickedUp && avaliablePickUpEndTime < currentTime)
+            if (avaliablePickUpEndTime < currentTime && (!IsPickedUp || ExpireDate <= currentTime))
             {
                 CanBeShown = false;
                 return;
