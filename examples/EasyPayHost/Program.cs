@@ -23,7 +23,7 @@ namespace EasyPayHost
             DispatcherHelper.Initialize();
             app.Resources.MergedDictionaries.Add(new ResourceDictionary
             {
-                Source = new Uri("pack://application:,,,/EasyPay;component/src/EasyPay/Styles/EasyPayResources.xaml")
+                Source = new Uri("pack://application:,,,/EasyPay;component/Styles/EasyPayResources.xaml")
             });
             var now = DateTime.Now.ToString();
             UserAccountHelper.Initialize("wechat-app-id", "wechat-secret", "alipay-app-id", "com.example.pdfconverter",
