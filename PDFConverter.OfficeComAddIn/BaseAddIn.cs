@@ -165,21 +165,21 @@ namespace PDFConverter.OfficeComAddIn
             var command = GetButtonCommand(control);
             var argFiles = new List<string>();
             var callerName = "";
-            var editWordCommandName = "";
+            var hostPdfCommandName = "";
             // Only the host's own to-PDF command (Word2PDF in Word, Excel2PDF in Excel) gets the
             // active file attached; every other command launches with an empty file list.
             if (IsWordApplication(out _))
             {
                 callerName = "WordAddIn";
-                editWordCommandName = Enums.ConvertType.Word2PDF.ToString();
+                hostPdfCommandName = Enums.ConvertType.Word2PDF.ToString();
             }
             else if (IsExcelApplication(out _))
             {
                 callerName = "ExcelAddIn";
-                editWordCommandName = Enums.ConvertType.Excel2PDF.ToString();
+                hostPdfCommandName = Enums.ConvertType.Excel2PDF.ToString();
             }
 
-            if (command.Equals(editWordCommandName, StringComparison.OrdinalIgnoreCase))
+            if (command.Equals(hostPdfCommandName, StringComparison.OrdinalIgnoreCase))
             {
                 // Exceptions while reading document state are swallowed, and the command still
                 // runs with whatever files were collected, possibly none.

@@ -9,6 +9,6 @@ namespace PDFConverter.OfficeComAddIn
     [ComVisible(true), Guid("31C389FC-14C5-4528-A5C6-6D76A4EE718C"), ProgId("PDFConverter.OfficeComAddIn.Excel")]
     public class Excel : BaseAddIn
     {
-        public override string GetCustomUI(string RibbonID) => GetResourceText(typeof(Word).Namespace + ".UI.ExcelRibbon.xml");
+        public override string GetCustomUI(string RibbonID) => GetResourceText(typeof(Excel).Namespace + ".UI.ExcelRibbon.xml");
     }
 }

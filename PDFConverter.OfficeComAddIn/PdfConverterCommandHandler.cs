@@ -8,7 +8,6 @@ using PDFConverter.OfficeComAddIn.Enums;
 using PDFConverter.OfficeComAddIn.Helpers;
 using PDFConverter.OfficeComAddIn.Models;
 using System;
-using System.Runtime.CompilerServices;
 
 namespace PDFConverter.OfficeComAddIn
 {
@@ -32,11 +31,11 @@ namespace PDFConverter.OfficeComAddIn
 
             // Parsing ignores case, so "word2pdf" works, and it also accepts numeric text such as
             // "1" for Word2PDF; unknown names do nothing and raise no after event.
-            if (Enum.TryParse<ConvertType>(command, true, out var ct))
+            if (Enum.TryParse<ConvertType>(command, true, out var convertType))
             {
                 // Exceptions from RunCommand propagate, so LastExecutedCommandName and the after
                 // event are skipped whenever the launch fails.
-                PdfConverterHelper.RunCommand(ct, callerName, paths ?? new string[] { });
+                PdfConverterHelper.RunCommand(convertType, callerName, paths ?? new string[] { });
                 LastExecutedCommandName = command;
                 OnAfterCommandExecute(command);
             }

@@ -114,17 +114,17 @@ namespace PDFConverter.OfficeComAddIn.Helpers
 
             using (var machineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
             {
-                using (var architecture = machineKey?.OpenSubKey(@"SOFTWARE\evdavo"))
+                using (var vendorKey = machineKey?.OpenSubKey(@"SOFTWARE\evdavo"))
                 {
-                    if (architecture != null)
+                    if (vendorKey != null)
                     {
                         var productNames = GetPossibleProductNames();
-                        foreach (var keyName in architecture.GetSubKeyNames())
+                        foreach (var keyName in vendorKey.GetSubKeyNames())
                         {
                             var key = keyName.ToLower();//注意要兼容以前的
                             if (productNames.Contains(key))
                             {
-                                using (RegistryKey subKey = architecture.OpenSubKey(keyName))
+                                using (RegistryKey subKey = vendorKey.OpenSubKey(keyName))
                                 {
                                     install_path = subKey.GetValue("Path") as string;
                                     if (string.IsNullOrWhiteSpace(install_path))
@@ -145,7 +145,7 @@ namespace PDFConverter.OfficeComAddIn.Helpers
                             key = keyName.ToUpper();
                             if (productNames.Contains(key))
                             {
-                                using (RegistryKey subKey = architecture.OpenSubKey(keyName))
+                                using (RegistryKey subKey = vendorKey.OpenSubKey(keyName))
                                 {
                                     install_path = subKey.GetValue("Path") as string;
                                     if (string.IsNullOrWhiteSpace(install_path))
