@@ -97,7 +97,7 @@ namespace GlobalConfig
         [Option(DefaultValue = default(float))]
         float Size { get; set; }
 
-        [Option(DefaultValue = (float)0.5)]
+        [Option(DefaultValue = 0.5f)]
         float Transparency { get; set; }
     }
 
@@ -109,14 +109,14 @@ namespace GlobalConfig
 
         private const string _configFileName = "PDFConverterConfig.ini";
 
-        private static readonly string _configDic;
+        private static readonly string _configDirectory;
 
         private static readonly string _configFilePath;
 
         static GlobalConfig()
         {
-            _configDic = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PDFConvert";
-            _configFilePath = Path.Combine(_configDic, _configFileName);
+            _configDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PDFConvert";
+            _configFilePath = Path.Combine(_configDirectory, _configFileName);
             try
             {
                 // Config.Net returns a proxy whose property reads and writes go to the INI file.
