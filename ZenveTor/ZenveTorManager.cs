@@ -51,33 +51,33 @@ namespace ZenveTor
                 {
                     // Beijing calendar day the current backoff sequence belongs to; comparing
                     // against it detects the day change.
-                    DateTime datetime = EnvironmentHelper.GetBeijingTimeNow.Date;
-                    float i = 1.1f;
-                    int j = 1;
+                    DateTime currentDay = EnvironmentHelper.GetBeijingTimeNow.Date;
+                    float growth = 1.1f;
+                    int exponent = 1;
 
                     while (true)
                     {
                         ReportTracking("Health");
-                        // j is incremented before use, so the waits are 1.1^2*1000 = 1210 ms, then
-                        // 1331, then 1464 and so on; the cast truncates the fraction.
-                        Int32 launchDuration = (Int32)(Math.Pow(i, ++j) * 1000);//单位ms
-                        DateTime dateTime = EnvironmentHelper.GetBeijingTimeNow.AddMilliseconds(launchDuration);
+                        // exponent is incremented before use, so the waits are 1.1^2*1000 = 1210 ms,
+                        // then 1331, then 1464 and so on; the cast truncates the fraction.
+                        Int32 delay = (Int32)(Math.Pow(growth, ++exponent) * 1000);//单位ms
+                        DateTime nextTick = EnvironmentHelper.GetBeijingTimeNow.AddMilliseconds(delay);
                         // If the next tick would land on a later Beijing day, the wait is cut to
                         // end at midnight, so a heartbeat fires at the start of each day.
-                        if (dateTime.Date > datetime)
+                        if (nextTick.Date > currentDay)
                         {
                             // Abs keeps the delay non-negative if the clock has already passed
                             // midnight between the two readings.
-                            launchDuration = (Int32)(Math.Abs((datetime.AddDays(1) - EnvironmentHelper.GetBeijingTimeNow).TotalMilliseconds));
+                            delay = (Int32)(Math.Abs((currentDay.AddDays(1) - EnvironmentHelper.GetBeijingTimeNow).TotalMilliseconds));
                         }
-                        await Task.Delay(launchDuration);
+                        await Task.Delay(delay);
 
-                        // After waking on a new day, the marker moves forward and j returns to 1,
-                        // so the next wait is again 1210 ms.
-                        if (EnvironmentHelper.GetBeijingTimeNow.Date > datetime)
+                        // After waking on a new day, the marker moves forward and exponent returns to
+                        // 1, so the next wait is again 1210 ms.
+                        if (EnvironmentHelper.GetBeijingTimeNow.Date > currentDay)
                         {
-                            datetime = EnvironmentHelper.GetBeijingTimeNow.Date;
-                            j = 1;
+                            currentDay = EnvironmentHelper.GetBeijingTimeNow.Date;
+                            exponent = 1;
                         }
                     }
                 },TaskCreationOptions.LongRunning);

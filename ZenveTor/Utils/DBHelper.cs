@@ -119,15 +119,14 @@ namespace ZenveTor.Utils
         /// <param name="msg">上传失败内容</param>
         public static void SetUploadFailString(string msg)
         {
-            var b = false;
+            var lockTaken = false;
             try
             {
                 // Waits up to two seconds; on timeout the message is not stored and nothing is
-                // reported. b records whether the lock was taken, so finally only releases a lock
-                // this call holds.
+                // reported. Through lockTaken, finally only releases a lock this call holds.
                 if (Monitor.TryEnter(DBLocker, TimeSpan.FromSeconds(2)))
                 {
-                    b = true;
+                    lockTaken = true;
                     using (var DB = new LiteDatabase(savePath + "/" + AppName + "/" + DBName))
                     {
                         var DBMsg = DB.GetCollection<UploadFailMsg>("UploadFailMsg");
@@ -146,7 +145,7 @@ namespace ZenveTor.Utils
             }
             finally
             {
-                if (b)
+                if (lockTaken)
                 {
                     Monitor.Exit(DBLocker);
                 }
@@ -159,12 +158,12 @@ namespace ZenveTor.Utils
         /// <param name="msg">上传成功内容</param>
         public static void DeleteUploadFailString(string msg)
         {
-            var b = false;
+            var lockTaken = false;
             try
             {
                 if (Monitor.TryEnter(DBLocker, TimeSpan.FromSeconds(2)))
                 {
-                    b = true;
+                    lockTaken = true;
                     using (var DB = new LiteDatabase(savePath + "/" + AppName + "/" + DBName))
                     {
                         var DBMsg = DB.GetCollection<UploadFailMsg>("UploadFailMsg");
@@ -183,7 +182,7 @@ namespace ZenveTor.Utils
             }
             finally
             {
-                if (b)
+                if (lockTaken)
                 {
                     Monitor.Exit(DBLocker);
                 }

@@ -49,39 +49,39 @@ namespace ZenveTor.Utils
                 if (dic.ContainsKey(p.Name))
                 {
                     tmp = (string)dic[p.Name] ?? string.Empty;
-                    object withvalue;
+                    object defaultValue;
                     if (p.PropertyType.Name.Equals("String"))
                     {
-                        withvalue = "";
+                        defaultValue = "";
                     }
                     else if (p.PropertyType.Name.Equals("Boolean"))
                     {
-                        withvalue = new bool();
+                        defaultValue = new bool();
                         // Only "1" or "on" become true; "on" gives "True" and "yes" gives "False"
                         // before conversion.
                         tmp = (tmp.Equals("1") || tmp.Equals("on")).ToString();
                     }
                     else if (p.PropertyType.Name.Equals("Decimal"))
                     {
-                        withvalue = new decimal(0);
+                        defaultValue = new decimal(0);
                     }
                     else
                     {
                         // The default of the (underlying) value type, e.g. 0L for long or long?,
                         // 0.0 for double and DateTime.MinValue for DateTime.
                         var valueType = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
-                        withvalue = valueType.IsValueType ? Activator.CreateInstance(valueType) : 0;
+                        defaultValue = valueType.IsValueType ? Activator.CreateInstance(valueType) : 0;
                     }
 
                     if (p.PropertyType.IsGenericType == false)
                     {
-                        ret = string.IsNullOrEmpty(tmp) ? withvalue : Convert.ChangeType(tmp, p.PropertyType);
+                        ret = string.IsNullOrEmpty(tmp) ? defaultValue : Convert.ChangeType(tmp, p.PropertyType);
                     }
                     else if (p.PropertyType.GetGenericTypeDefinition() == typeof(Nullable<>))
                     {
                         // Nullable properties convert to their underlying type, so "5" for an int?
                         // property gives 5.
-                        ret = string.IsNullOrEmpty(tmp) ? withvalue : Convert.ChangeType(tmp, Nullable.GetUnderlyingType(p.PropertyType));
+                        ret = string.IsNullOrEmpty(tmp) ? defaultValue : Convert.ChangeType(tmp, Nullable.GetUnderlyingType(p.PropertyType));
                     }
                     else
                     {
@@ -131,18 +131,16 @@ namespace ZenveTor.Utils
         /// </summary>
         public static void ChangeDicKey(Dictionary<string, object> orgDic)
         {
-            List<string> orgKeys = new List<string>();
             // orgKey and newKey must stay aligned index by index, since the rename pairs them by
             // position.
             var orgKey = new[] { "UserID", "UserInfo", "AppInfo", "ChannelName", "DeviceInfo", "SessionID", "EventName", "EventTime", "EventParam", "GeoInfo" };
             var newKey = new[] { "id", "u", "a", "c", "d", "s", "en", "et", "ep", "g" };
-            orgKeys.AddRange(orgKey);
             foreach (var key in orgDic.Keys.ToArray())
             {
                 orgDic.TryGetValue(key, out object value);
-                for (int i = 0; i < orgKeys.Count; i++)
+                for (int i = 0; i < orgKey.Length; i++)
                 {
-                    var nowKey = orgKeys[i];
+                    var nowKey = orgKey[i];
                     var replacekey = newKey[i];
                     if (string.Equals(key, nowKey))
                     {

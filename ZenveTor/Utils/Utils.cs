@@ -31,7 +31,7 @@ namespace ZenveTor.Utils
     public class PostClient
     {
         /// <summary>
-        /// Guards objMsg: every Enqueue and the single Dequeue in PostJsonString run inside it,
+        /// Guards msgQueue: every Enqueue and the single Dequeue in PostJsonString run inside it,
         /// because Queue&lt;T&gt; is not synchronized and is touched by caller threads and the
         /// worker.
         /// </summary>
@@ -47,7 +47,7 @@ namespace ZenveTor.Utils
         /// </summary>
         private AutoResetEvent autoReset = new AutoResetEvent(true);
 
-        private Queue<Tuple<MsgKind, ZenveTorParamModel>> objMsg = new Queue<Tuple<MsgKind, ZenveTorParamModel>>();
+        private Queue<Tuple<MsgKind, ZenveTorParamModel>> msgQueue = new Queue<Tuple<MsgKind, ZenveTorParamModel>>();
 
 
         private const string url = @"https://warehouse.example";
@@ -107,9 +107,9 @@ namespace ZenveTor.Utils
                 MsgKind msgKind = MsgKind.FirstSend;
                 lock (lockObj)
                 {
-                    if (objMsg.Count > 0)
+                    if (msgQueue.Count > 0)
                     {
-                        var q = objMsg.Dequeue();
+                        var q = msgQueue.Dequeue();
                         sendMsg = q.Item2;
                         msgKind = q.Item1;
                     }
@@ -120,25 +120,25 @@ namespace ZenveTor.Utils
                     // its own pair, not values overwritten by the next pass.
                     Task.Run(() =>
                     {
-                        var sucess = false;
+                        var success = false;
                         // At most three attempts, back to back with no delay; Send returns false
                         // instead of throwing, so this ends on the first success or the third
                         // failure.
                         for (var i = 0; i < 3; i++)
                         {
-                            sucess = Send(sendMsg);
-                            if (sucess)
+                            success = Send(sendMsg);
+                            if (success)
                             {
                                 break;
                             }
                         }
-                        if (sucess && msgKind == MsgKind.ReSend)
+                        if (success && msgKind == MsgKind.ReSend)
                         {
                             DBHelper.DeleteUploadFailString(JsonConvert.SerializeObject(sendMsg));
                         }
                         // Only first sends are stored on failure; a resend that fails again is
                         // left as it was.
-                        if (!sucess && msgKind == MsgKind.FirstSend)
+                        if (!success && msgKind == MsgKind.FirstSend)
                         {
                             //发送失败，记录
                             DBHelper.SetUploadFailString(JsonConvert.SerializeObject(sendMsg));
@@ -188,11 +188,11 @@ namespace ZenveTor.Utils
                 // The UserInfo entry is round-tripped through JSON into a plain dictionary so the
                 // UserAngle entries can be merged into it before it replaces the original value
                 // under the same key.
-                var dyDict = BelviLixParamFactory.UserAngle;
+                var userAngle = BelviLixParamFactory.UserAngle;
                 dict.TryGetValue("UserInfo", out var objUser);
 
                 var objUserDict = JsonConvert.DeserializeObject<Dictionary<string, object>>(JsonConvert.SerializeObject(objUser));
-                DataHandle.AddRange(objUserDict, dyDict);
+                DataHandle.AddRange(objUserDict, userAngle);
                 dict["UserInfo"] = objUserDict;
                 DataHandle.ChangeDicKey(dict);
                 var json = JsonConvert.SerializeObject(dict);
@@ -238,7 +238,7 @@ namespace ZenveTor.Utils
                         lock (lockObj)
                         {
                             var model = JsonConvert.DeserializeObject<ZenveTorParamModel>(item);
-                            this.objMsg.Enqueue(new Tuple<MsgKind, ZenveTorParamModel>(MsgKind.ReSend, model));
+                            this.msgQueue.Enqueue(new Tuple<MsgKind, ZenveTorParamModel>(MsgKind.ReSend, model));
                         }
                     }
                 }
@@ -279,7 +279,7 @@ namespace ZenveTor.Utils
                             kind = MsgKind.Health;
                         }
                     }
-                    this.objMsg.Enqueue(new Tuple<MsgKind, ZenveTorParamModel>(kind, obj));
+                    this.msgQueue.Enqueue(new Tuple<MsgKind, ZenveTorParamModel>(kind, obj));
                     autoReset.Set();
                 }
                 if (isSendPublicEvent)
@@ -368,7 +368,7 @@ namespace ZenveTor.Utils
                             kind = MsgKind.Health;
                         }
                     }
-                    this.objMsg.Enqueue(new Tuple<MsgKind, ZenveTorParamModel>(kind, obj));
+                    this.msgQueue.Enqueue(new Tuple<MsgKind, ZenveTorParamModel>(kind, obj));
                     autoReset.Set();
                 }
             }
@@ -419,7 +419,7 @@ namespace ZenveTor.Utils
             }
             else
             {
-                byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString.ToString());
+                byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString);
 
                 return Compress(rawData);
             }
@@ -459,10 +459,10 @@ namespace ZenveTor.Utils
         /// <summary>
         /// The folder is created even when fileName is empty, and then an empty string comes back.
         /// </summary>
-        public static string CreatReportSavePath(string fileName, string foderName)
+        public static string CreatReportSavePath(string fileName, string folderName)
         {
             //如果文件目录不存在，创建相关的文件目录
-            var saveDirectoryFilePath = CreateFileDirectoryIfNeed(foderName);
+            var saveDirectoryFilePath = CreateFileDirectoryIfNeed(folderName);
 
             if (string.IsNullOrEmpty(fileName))
             {
@@ -475,17 +475,17 @@ namespace ZenveTor.Utils
 
         public static string CreateFileDirectoryIfNeed(string directoryName)
         {
-            var AppfoderPath = GetRootFolder();
+            var appFolderPath = GetRootFolder();
             if (!string.IsNullOrEmpty(directoryName))
             {
-                AppfoderPath = Path.Combine(AppfoderPath, directoryName);
+                appFolderPath = Path.Combine(appFolderPath, directoryName);
             }
-            if (!Directory.Exists(AppfoderPath))
+            if (!Directory.Exists(appFolderPath))
             {
                 // 创建文件目录
-                Directory.CreateDirectory(AppfoderPath);
+                Directory.CreateDirectory(appFolderPath);
             }
-            return AppfoderPath;
+            return appFolderPath;
         }
 
         public static string GetRootFolder()
@@ -499,13 +499,13 @@ namespace ZenveTor.Utils
         /// page on .NET Framework, so characters outside it are replaced. Any exception is
         /// swallowed, so the caller cannot tell the write failed.
         /// </summary>
-        public static void TxtFileOverwrite(string filePath, string txtConteng)
+        public static void TxtFileOverwrite(string filePath, string txtContent)
         {
             try
             {
                 using var file = new FileStream(filePath, FileMode.Create);
                 //缓存要写入文本的内容  
-                byte[] buffer = Encoding.Default.GetBytes(txtConteng);
+                byte[] buffer = Encoding.Default.GetBytes(txtContent);
                 //开始写入  
                 file.Write(buffer, 0, buffer.Length);
                 //清空缓冲区、关闭流  
@@ -590,17 +590,17 @@ namespace ZenveTor.Utils
             // wmiObjProperty cast to T, or default(T) when none has one. The cast unboxes, so T
             // must match the value's runtime type exactly, such as string for a serial number, or
             // InvalidCastException is thrown.
-            string str;
+            string query;
             if (string.IsNullOrWhiteSpace(condition))
             {
-                str = "Select " + wmiObjProperty + " FROM " + wmiObjName;
+                query = "Select " + wmiObjProperty + " FROM " + wmiObjName;
             }
             else
             {
-                str = "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
+                query = "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
             }
-            using var wmiSelect2 = new ManagementObjectSearcher(str);
-            using var results = wmiSelect2.Get();
+            using var searcher = new ManagementObjectSearcher(query);
+            using var results = searcher.Get();
             T value = default(T);
             foreach (ManagementObject info in results)
             {
