@@ -896,9 +896,9 @@ namespace EasyPay.ViewModel
                 // "b".
                 if ("a".Equals(UserAccountHelper.ABIsLimitedTimeBuyPermanentVip) || UserAccountHelper.CurrentPlatform == DataServicesPlatform.PutPlatform)
                 {
-                    var xx = privilegeItems.ToList();
-                    xx.RemoveAll(s => s.VIPType == 24 && s.Key != "0456");
-                    privilegeItems = xx.ToArray();
+                    var remainingItems = privilegeItems.ToList();
+                    remainingItems.RemoveAll(s => s.VIPType == 24 && s.Key != "0456");
+                    privilegeItems = remainingItems.ToArray();
                 }
                 else if ("b".Equals(UserAccountHelper.ABIsLimitedTimeBuyPermanentVip))
                 {
@@ -909,15 +909,15 @@ namespace EasyPay.ViewModel
                     // rule applies.
                     if (DateTime.Now > LimitedBuyPermanentVipEnd)
                     {
-                        var xx = privilegeItems.ToList();
-                        xx.RemoveAll(s => s.VIPType == 13 && s.Key != "0455" && s.Key != "0461");
-                        privilegeItems = xx.ToArray();
+                        var remainingItems = privilegeItems.ToList();
+                        remainingItems.RemoveAll(s => s.VIPType == 13 && s.Key != "0455" && s.Key != "0461");
+                        privilegeItems = remainingItems.ToArray();
                     }
                     else
                     {
-                        var xx = privilegeItems.ToList();
-                        xx.RemoveAll(s => s.VIPType == 24 && s.Key != "0456");
-                        privilegeItems = xx.ToArray();
+                        var remainingItems = privilegeItems.ToList();
+                        remainingItems.RemoveAll(s => s.VIPType == 24 && s.Key != "0456");
+                        privilegeItems = remainingItems.ToArray();
                     }
                 }
                 // Read once so every item built in this pass carries the same A/B group, even if
@@ -1293,10 +1293,10 @@ namespace EasyPay.ViewModel
 
                 RaisePropertyChanged("EnterprisePurchaseItems");
 
-                PurchaseItem purchaseItemEnpA = EnterprisePurchaseItems.FirstOrDefault();
-                if (purchaseItemEnpA != null)
+                PurchaseItem topEnterpriseItem = EnterprisePurchaseItems.FirstOrDefault();
+                if (topEnterpriseItem != null)
                 {
-                    purchaseItemEnpA.IsRecommand = true;
+                    topEnterpriseItem.IsRecommand = true;
                 }
                 // Products are ordered the same way. For example, display prices 98, 198 and 68
                 // become 198, 98, 68, and 198 becomes the recommended, selected plan. Items
@@ -1308,11 +1308,11 @@ namespace EasyPay.ViewModel
                 PreviousProductsPurchaseItems = ProductsPurchaseItems;
 
                 RaisePropertyChanged("ProductsPurchaseItems");
-                PurchaseItem purchaseItemA = ProductsPurchaseItems.FirstOrDefault();
-                if (purchaseItemA != null)
+                PurchaseItem topProductItem = ProductsPurchaseItems.FirstOrDefault();
+                if (topProductItem != null)
                 {
-                    purchaseItemA.IsRecommand = true;
-                    this.SelectedPurchaseItem = purchaseItemA;
+                    topProductItem.IsRecommand = true;
+                    this.SelectedPurchaseItem = topProductItem;
                 }
 
                 // Runs only after a plan is selected, so CanPurchase can pass. Clearing the flag
@@ -1569,10 +1569,10 @@ namespace EasyPay.ViewModel
                     PayResult payResult = null;
                     // The cache is looked up first, before the price test below decides whether
                     // the entry is still valid.
-                    var tempTryGetValue = PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult payResult1);
-                    if (tempTryGetValue)
+                    var isCached = PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult cachedPayResult);
+                    if (isCached)
                     {
-                        payResult = payResult1;
+                        payResult = cachedPayResult;
                     }
                     System.Diagnostics.Debug.WriteLine(SelectedPurchaseItem.RealPrice);
                     // 判断价格是优惠价， 如果是优惠价的情况下，
@@ -1731,10 +1731,10 @@ namespace EasyPay.ViewModel
 
                     // 判断是不是直接获取缓冲中的支付结果
                     PayResult payResult = null;
-                    bool TryGetValue = PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult payResult1);
-                    if (TryGetValue)
+                    bool isCached = PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult cachedPayResult);
+                    if (isCached)
                     {
-                        payResult = payResult1;
+                        payResult = cachedPayResult;
                     }
 
                     // 判断价格是优惠价， 如果是优惠价的情况下，
@@ -1842,10 +1842,10 @@ namespace EasyPay.ViewModel
 
                             // The shared ListQRCode keeps at most one entry per StoreID, so the
                             // older entry is removed before the new one is added.
-                            var markItem = UserAccountHelper.ListQRCode.Find(x => x.purchaseItem.StoreID == SelectedPurchaseItem.StoreID);
-                            if (markItem != null)
+                            var oldEntry = UserAccountHelper.ListQRCode.Find(x => x.purchaseItem.StoreID == SelectedPurchaseItem.StoreID);
+                            if (oldEntry != null)
                             {
-                                UserAccountHelper.ListQRCode.Remove(markItem);
+                                UserAccountHelper.ListQRCode.Remove(oldEntry);
                             }
 
                             UserAccountHelper.ListQRCode.Add(qRCodeModel);
@@ -1879,10 +1879,10 @@ namespace EasyPay.ViewModel
                     qRCodeModel.purchaseItem = SelectedPurchaseItem;
                     qRCodeModel.CreateTime = DateTime.Now;
 
-                    var markItem = UserAccountHelper.ListQRCode.Find(x => x.purchaseItem.StoreID == SelectedPurchaseItem.StoreID);
-                    if (markItem != null)
+                    var oldEntry = UserAccountHelper.ListQRCode.Find(x => x.purchaseItem.StoreID == SelectedPurchaseItem.StoreID);
+                    if (oldEntry != null)
                     {
-                        UserAccountHelper.ListQRCode.Remove(markItem);
+                        UserAccountHelper.ListQRCode.Remove(oldEntry);
                     }
 
                     UserAccountHelper.ListQRCode.Add(qRCodeModel);
