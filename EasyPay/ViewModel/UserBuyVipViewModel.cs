@@ -826,10 +826,9 @@ namespace EasyPay.ViewModel
         {
             get
             {
-                var isShow = this.IsShowDiscountNative && (UserAccountHelper.CurrentPlatform == DataServicesPlatform.Evritra ||
+                return this.IsShowDiscountNative && (UserAccountHelper.CurrentPlatform == DataServicesPlatform.Evritra ||
                     UserAccountHelper.CurrentPlatform == DataServicesPlatform.PutPlatform ||
-                    UserAccountHelper.IsPutPlatform); ;
-                return isShow;
+                    UserAccountHelper.IsPutPlatform);
             }
         }
 
@@ -1458,10 +1457,9 @@ namespace EasyPay.ViewModel
                             x.SelectedPurchaseItem.RealPrice = "64";
                             x.SelectedPurchaseItem.Discount = "35";
                         }
-                        PurchaseItem purchaseItem1 = x.SelectedPurchaseItem;
                         // Passes on the cached PayResult for the same StoreID, if any, so the
                         // popup can use an order already created on this page.
-                        if (PayItemInfos.TryGetValue(purchaseItem1.StoreID, out PayResult payResult))
+                        if (PayItemInfos.TryGetValue(x.SelectedPurchaseItem.StoreID, out PayResult payResult))
                         {
                             x.MaxPrirePayResult = payResult;
                         }
@@ -2004,7 +2002,7 @@ namespace EasyPay.ViewModel
             }
             // The pattern match both checks the type and gives access to the two signing-code
             // methods, which only NationUserAccount exposes.
-            if (((object)UserAccountHelper.DefaultAccount) is NationUserAccount userAccount)
+            if (UserAccountHelper.DefaultAccount is NationUserAccount userAccount)
             {
                 IsWechatPay = false;
                 IsAliPay = true;
