@@ -909,7 +909,7 @@ namespace EasyPay.ViewModel
                     if (DateTime.Now > LimitedBuyPermanentVipEnd)
                     {
                         var remainingItems = privilegeItems.ToList();
-                        remainingItems.RemoveAll(s => s.VIPType == 13 && s.Key != "0455" && s.Key != "0461");
+                        remainingItems.RemoveAll(s => s.VIPType == VipProductItemType.VIPPERMANENTS && s.Key != "0455" && s.Key != "0461");
                         privilegeItems = remainingItems.ToArray();
                     }
                     else
@@ -963,7 +963,7 @@ namespace EasyPay.ViewModel
                                     user = this
                                 });
                                 break;
-                            case 1:
+                            case VipProductItemType.VIPMONTH:
                                 title = GetI18NString("VIP_Month");
                                 // Key "0461" becomes the stored one-to-one item instead of a
                                 // listed plan; continue skips the shared tail of the loop body for
@@ -996,7 +996,7 @@ namespace EasyPay.ViewModel
                                     user = this
                                 });
                                 break;
-                            case 3:
+                            case VipProductItemType.VIPQUARTER:
                                 title = GetI18NString("VIP_Quarter");
                                 // Special keys take separate lists: "0464", "0462", "0463" and
                                 // "0465" go to OneToOneServerPurchaseItems, while "0457", "0455"
@@ -1037,7 +1037,7 @@ namespace EasyPay.ViewModel
                                 AddPurchaseItem(ref purchaseItem);
                                 ProductsPurchaseItems.Add(purchaseItem);
                                 break;
-                            case 6:
+                            case VipProductItemType.HALFYEAR:
                                 title = GetI18NString("VIP_SixMonths");
                                 // In Is618ActivityGroupC the VIPType 6 plan takes the quarter
                                 // label and the VIPType 24 plan takes the year label, while their
@@ -1061,7 +1061,7 @@ namespace EasyPay.ViewModel
                                     user = this
                                 });
                                 break;
-                            case 7:
+                            case VipProductItemType.TryWeek:
                                 title = GetI18NString("VIP_Week");
                                 ProductsPurchaseItems.Add(new PurchaseItem()
                                 {
@@ -1075,7 +1075,7 @@ namespace EasyPay.ViewModel
                                     user = this
                                 });
                                 break;
-                            case 12:
+                            case VipProductItemType.VIPYEAR:
                                 title = GetI18NString("VIP_Year");
                                 // VIPType 12 splits three ways: "0457" goes to the enterprise list
                                 // with no callback, "0462" goes to the one-to-one list with a
@@ -1136,7 +1136,7 @@ namespace EasyPay.ViewModel
                                 AddPurchaseItem(ref purchaseItem12);
                                 ProductsPurchaseItems.Add(purchaseItem12);
                                 break;
-                            case 13:
+                            case VipProductItemType.VIPPERMANENTS:
                                 title = GetI18NString("VIP_Fever");
                                 // VIPType 13 plans, whether standard, enterprise or one-to-one,
                                 // are all flagged IsRecommand here, but the flag is reassigned
@@ -1260,7 +1260,7 @@ namespace EasyPay.ViewModel
                                     ProductsPurchaseItems.Add(purchaseItem24);
                                 }
                                 break;
-                            case 36:
+                            case VipProductItemType.Triennium:
                                 // VIPType 36 is added only for key "0406"; other keys of this
                                 // type, and any VIPType not named in the switch, are dropped from
                                 // every list.
@@ -1432,7 +1432,7 @@ namespace EasyPay.ViewModel
                     // The popup offers the VIPType 13 plan. Group "b" after the window offers
                     // VIPType 24 instead. If the chosen type is not in the current list, nothing
                     // is shown.
-                    PurchaseItem purchaseItem = ProductsPurchaseItems.FirstOrDefault(y => y.VIPType.Equals(13));
+                    PurchaseItem purchaseItem = ProductsPurchaseItems.FirstOrDefault(y => y.VIPType.Equals(VipProductItemType.VIPPERMANENTS));
 
                     // 限时购买永久会员策略
                     if (DateTime.Now > LimitedBuyPermanentVipEnd && "b".Equals(UserAccountHelper.ABIsLimitedTimeBuyPermanentVip))
@@ -1676,7 +1676,7 @@ namespace EasyPay.ViewModel
                     OneToOneServerPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.OrderByDescending(v => v.DigitalDisplayPrice).ToList());
                     if (DateTime.Now > LimitedBuyPermanentVipEnd)
                     {
-                        ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.Where(s => s.VIPType != 13));
+                        ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.Where(s => s.VIPType != VipProductItemType.VIPPERMANENTS));
                     }
                     else
                     {
