@@ -14,50 +14,50 @@ namespace EasyPay.ViewModel.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // picUrl is also the fallback for null, for non-coupon values and for any coupon not
-            // yet picked up, so every path returns a string.
-            string picUrl = @"pack://application:,,,/EasyPay;component/Image/btn_lingqu@2x.png";
-            string picUrl1 = @"pack://application:,,,/EasyPay;component/Image/img_yilingqu@2x.png";
-            string picUrl2 = @"pack://application:,,,/EasyPay;component/Image/Double12@2x.png";
-            string picUrl3 = @"pack://application:,,,/EasyPay;component/Image/zhounianqin@2x.png";
+            // pickupButtonUrl is also the fallback for null, for non-coupon values and for any coupon
+            // not yet picked up, so every path returns a string.
+            string pickupButtonUrl = @"pack://application:,,,/EasyPay;component/Image/btn_lingqu@2x.png";
+            string pickedUpUrl = @"pack://application:,,,/EasyPay;component/Image/img_yilingqu@2x.png";
+            string double12PickedUpUrl = @"pack://application:,,,/EasyPay;component/Image/Double12@2x.png";
+            string anniversaryPickedUpUrl = @"pack://application:,,,/EasyPay;component/Image/zhounianqin@2x.png";
             if (value == null)
             {
-                return picUrl;
+                return pickupButtonUrl;
             }
 
           
-            if (value is CouponsBaseModel cmodel)
+            if (value is CouponsBaseModel coupon)
             {
                
-                if (cmodel.IsPickedUp)
+                if (coupon.IsPickedUp)
                 {
                     //已领取
-                    switch (cmodel.ActivityType)
+                    switch (coupon.ActivityType)
                     {
                         case ActivityEnum.Ordinary:
-                            return picUrl1;
-                        // Double11 falls through to Double12, so both share picUrl2. Ordinary and
-                        // any unlisted activity get picUrl1.
+                            return pickedUpUrl;
+                        // Double11 falls through to Double12, so both share double12PickedUpUrl.
+                        // Ordinary and any unlisted activity get pickedUpUrl.
                         case ActivityEnum.Double11:
                         case ActivityEnum.Double12:
                              
-                            return picUrl2;
+                            return double12PickedUpUrl;
                         case ActivityEnum.AnniversaryCelebration:
-                            return picUrl3;
+                            return anniversaryPickedUpUrl;
                         default:
-                            return picUrl1;
+                            return pickedUpUrl;
                     }
                 }
                 else
                 {
                     //未领取
-                    return picUrl;
+                    return pickupButtonUrl;
                 }
             }
             else
             {
            
-                return picUrl;
+                return pickupButtonUrl;
             }
         }
     
