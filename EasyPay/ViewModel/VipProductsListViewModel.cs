@@ -1002,7 +1002,7 @@ namespace EasyPay.ViewModel
                 var tempItems = new PrivilegeItem[UserAccountHelper.DefaultAccount.Privileges.Count()];
                 UserAccountHelper.DefaultAccount.Privileges.CopyTo(tempItems, 0);
                 //限时买永久vip左侧列表数据生成逻辑判断
-                var vipTypes = UserAccountHelper.ABIsLimitedTimeBuyPermanentVip;
+                var abTest = UserAccountHelper.ABIsLimitedTimeBuyPermanentVip;
                 foreach (var item in UserAccountHelper.DefaultAccount.Privileges)
                 {
                     // On win32 every privilege becomes a plain standard item whose Price,
@@ -1038,7 +1038,7 @@ namespace EasyPay.ViewModel
                                     if (item.Key == "0461")
                                     {
                                         //最顶部的一个套餐数据
-                                        PurchaseItemOneToOneServer = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes };
+                                        PurchaseItemOneToOneServer = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest };
                                         UserAccountHelper.PurchaseItemOneToOneServer = PurchaseItemOneToOneServer;
                                     }
                                     else
@@ -1053,7 +1053,7 @@ namespace EasyPay.ViewModel
                                     // both get the rebuild callback.
                                     if (item.Key == "0464")
                                     {
-                                        PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = false };
+                                        PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = false };
                                         AddPurchaseItem(ref oneToOneServerPurchaseItem);
                                         OneToOneServerPurchaseItems.Add(oneToOneServerPurchaseItem);
                                     }
@@ -1086,12 +1086,12 @@ namespace EasyPay.ViewModel
                                     if (item.Key == "0457")
                                     {
                                         // 年会员
-                                        PurchaseItem enterprisePurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = false };
+                                        PurchaseItem enterprisePurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = false };
                                         EnterprisePurchaseItems.Add(enterprisePurchaseItem);
                                     }
                                     else if (item.Key == "0462")
                                     {
-                                        PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = false };
+                                        PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = false };
                                         AddPurchaseItem(ref oneToOneServerPurchaseItem);
                                         OneToOneServerPurchaseItems.Add(oneToOneServerPurchaseItem);
                                     }
@@ -1110,19 +1110,19 @@ namespace EasyPay.ViewModel
                                         name = GetI18NString("VIP_Fever");
                                         if (item.Key == "0455")
                                         {
-                                            PurchaseItem enterprisePurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = true };
+                                            PurchaseItem enterprisePurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = true };
                                             // 终身版
                                             EnterprisePurchaseItems.Add(enterprisePurchaseItem);
                                         }
                                         else if (item.Key == "0463")
                                         {
-                                            PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = true };
+                                            PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = true };
                                             AddPurchaseItem(ref oneToOneServerPurchaseItem);
                                             OneToOneServerPurchaseItems.Add(oneToOneServerPurchaseItem);
                                         }
                                         else
                                         {
-                                            PurchaseItem purchaseItem = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = true };
+                                            PurchaseItem purchaseItem = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = true };
                                             AddPurchaseItem(ref purchaseItem);
                                             ProductsPurchaseItems.Add(purchaseItem);
                                         }
@@ -1137,13 +1137,13 @@ namespace EasyPay.ViewModel
                                     if (item.Key == "0456")
                                     {
                                         // 两年会员
-                                        PurchaseItem enterprisePurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = false };
+                                        PurchaseItem enterprisePurchaseItem = new PurchaseItem() { LimitedNumber = 100, Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = false };
                                         EnterprisePurchaseItems.Add(enterprisePurchaseItem);
                                     }
                                     else if (item.Key == "0465")
                                     {
                                         //终身会员
-                                        PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = vipTypes, IsRecommand = true };
+                                        PurchaseItem oneToOneServerPurchaseItem = new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key, AbTtest = abTest, IsRecommand = true };
                                         AddPurchaseItem(ref oneToOneServerPurchaseItem);
                                         OneToOneServerPurchaseItems.Add(oneToOneServerPurchaseItem);
                                     }
@@ -1179,9 +1179,9 @@ namespace EasyPay.ViewModel
 
                 //排序
                 var productsItems = ProductsPurchaseItems.OrderByDescending(item => item.DigitalDisplayPrice).ToList();
-                var rightswitchnative = productsItems.Where(item => item.VIPType == 13).ToList();
+                var lifetimeItems = productsItems.Where(item => item.VIPType == 13).ToList();
                 productsItems.RemoveAll(item => item.VIPType == 13);
-                productsItems.AddRange(rightswitchnative);
+                productsItems.AddRange(lifetimeItems);
                 ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(productsItems);
             
                 // Saves this exact collection instance, which GetOneToOneServerPriceCommand
@@ -1680,20 +1680,20 @@ namespace EasyPay.ViewModel
                 IsAliPay = true;
                 IsShowProgressBar = true;
                 UserAccountHelper.DefaultAccount.SetWin32PayType(() => LoginType.ALI);
-                var str = string.Empty;
+                var qrCodeBase64 = string.Empty;
                 // The signing model decides whether the code signs first or pays through direct
                 // signing. Both calls return a base64 image string that is decoded into the QR
                 // image.
                 if (SelectedPurchaseItem.AlipaySigningConfigModel.SigningModel == SigningEnum.SignTheContractFirst)
                 {
-                    str = account.GetAlipayDirectSigningPlayCode(SelectedPurchaseItem.AlipaySigningConfigModel);
+                    qrCodeBase64 = account.GetAlipayDirectSigningPlayCode(SelectedPurchaseItem.AlipaySigningConfigModel);
                 }
                 else
                 {
-                    str = account.GetAlipaySigningCode(SelectedPurchaseItem.AlipaySigningConfigModel);
+                    qrCodeBase64 = account.GetAlipaySigningCode(SelectedPurchaseItem.AlipaySigningConfigModel);
                 }
 
-                QRCode = ImageHelp.ConvertBase64ToImage(str);
+                QRCode = ImageHelp.ConvertBase64ToImage(qrCodeBase64);
                 IsShowProgressBar = false;
             }
         }
