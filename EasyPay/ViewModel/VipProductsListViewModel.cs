@@ -933,8 +933,7 @@ namespace EasyPay.ViewModel
             {
                 // True only when native discounts apply and the platform is FileConverter,
                 // PdfFileConverter or a put platform.
-                bool result = IsShowDiscountNative && (UserAccountHelper.CurrentPlatform == DataServicesPlatform.FileConverter || UserAccountHelper.CurrentPlatform == DataServicesPlatform.PdfFileConverter || UserAccountHelper.IsPutPlatform);
-                return result;
+                return IsShowDiscountNative && (UserAccountHelper.CurrentPlatform == DataServicesPlatform.FileConverter || UserAccountHelper.CurrentPlatform == DataServicesPlatform.PdfFileConverter || UserAccountHelper.IsPutPlatform);
             }
         }
 
@@ -946,9 +945,8 @@ namespace EasyPay.ViewModel
             get {
                 // Within native discounts this is the exact complement of IsShowDiscountNativePut.
                 // When native discounts do not apply, both properties are false.
-                bool result = IsShowDiscountNative && (UserAccountHelper.CurrentPlatform != DataServicesPlatform.PdfFileConverter  && 
+                return IsShowDiscountNative && (UserAccountHelper.CurrentPlatform != DataServicesPlatform.PdfFileConverter  && 
                     UserAccountHelper.CurrentPlatform != DataServicesPlatform.FileConverter && !UserAccountHelper.IsPutPlatform);
-                return result;
             }
         }
 
@@ -1295,9 +1293,8 @@ namespace EasyPay.ViewModel
                         // The popup gets that item, plus the cached PayResult for its StoreID when
                         // an earlier code was generated, so it can show the same payment.
                         x.SelectedPurchaseItem = item;
-                        PurchaseItem v = x.SelectedPurchaseItem;
                         PayResult payResult;
-                        if (PayItemInfos.TryGetValue(v.StoreID, out payResult))
+                        if (PayItemInfos.TryGetValue(x.SelectedPurchaseItem.StoreID, out payResult))
                         {
                             x.MaxPrirePayResult = payResult;
                         }
