@@ -1028,7 +1028,7 @@ namespace EasyPay.ViewModel
                                     name = GetI18NString("VIP_Week");
                                     ProductsPurchaseItems.Add(new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key });
                                     break;
-                                case 1:
+                                case VipProductItemType.VIPMONTH:
                                     name = GetI18NString("VIP_Month");
                                     // Key 0461 is never listed. It becomes
                                     // PurchaseItemOneToOneServer, stored both here and on
@@ -1044,7 +1044,7 @@ namespace EasyPay.ViewModel
                                         ProductsPurchaseItems.Add(new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key });
                                     }
                                     break;
-                                case 3:
+                                case VipProductItemType.VIPQUARTER:
                                     name = GetI18NString("VIP_Quarter");
                                     // Key 0464 goes to the one-to-one list with LimitedNumber 100.
                                     // Every other quarterly item goes to the standard list, and
@@ -1063,7 +1063,7 @@ namespace EasyPay.ViewModel
                                     }
 
                                     break;
-                                case 6:
+                                case VipProductItemType.HALFYEAR:
                                     name = GetI18NString("VIP_SixMonths");
                                     //618活动文案修改
                                     if (ActivityHelp.Is618ActivityGroupC) {
@@ -1071,11 +1071,11 @@ namespace EasyPay.ViewModel
                                     }
                                     ProductsPurchaseItems.Add(new PurchaseItem() { Price = "¥" + item.Price, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key });
                                     break;
-                                case 7:
+                                case VipProductItemType.TryWeek:
                                     name = GetI18NString("VIP_Week");
                                     ProductsPurchaseItems.Add(new PurchaseItem() { Price = "¥" + item.OriginalPrice, RealPrice = item.Price, DisplayPrice = item.Price, Name = name, StoreID = item.Key, VIPType = item.VIPType, Key = item.Key });
                                     break;
-                                case 12:
+                                case VipProductItemType.VIPYEAR:
                                     name = GetI18NString("VIP_Year");
                                     // Key 0457 goes to the enterprise list, key 0462 to the
                                     // one-to-one list, and any other yearly item to the standard
@@ -1100,7 +1100,7 @@ namespace EasyPay.ViewModel
                                         ProductsPurchaseItems.Add(purchaseItem);
                                     }
                                     break;
-                                case 13:
+                                case VipProductItemType.VIPPERMANENTS:
                                     {
                                         // Lifetime items are marked IsRecommand in all three
                                         // branches: 0455 goes to enterprise, 0463 to one-to-one,
@@ -1152,7 +1152,7 @@ namespace EasyPay.ViewModel
                                         ProductsPurchaseItems.Add(purchaseItem);
                                     }
                                     break;
-                                case 36:
+                                case VipProductItemType.Triennium:
                                     name = GetI18NString("VIP_Triennium");
                                     // For VIPType 36 only key 0406 is listed, and other keys are
                                     // dropped. A VIPType with no case at all is dropped as well.
@@ -1177,8 +1177,8 @@ namespace EasyPay.ViewModel
 
                 //排序
                 var productsItems = ProductsPurchaseItems.OrderByDescending(item => item.DigitalDisplayPrice).ToList();
-                var lifetimeItems = productsItems.Where(item => item.VIPType == 13).ToList();
-                productsItems.RemoveAll(item => item.VIPType == 13);
+                var lifetimeItems = productsItems.Where(item => item.VIPType == VipProductItemType.VIPPERMANENTS).ToList();
+                productsItems.RemoveAll(item => item.VIPType == VipProductItemType.VIPPERMANENTS);
                 productsItems.AddRange(lifetimeItems);
                 ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(productsItems);
             
@@ -1530,7 +1530,7 @@ namespace EasyPay.ViewModel
                     OneToOneServerPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.OrderByDescending(v => v.DigitalDisplayPrice).ToList());
                     if (DateTime.Now > LimitedBuyPermanentVipEnd)
                     {
-                        ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.Where(s => s.VIPType != 13));
+                        ProductsPurchaseItems = new ObservableCollection<PurchaseItem>(OneToOneServerPurchaseItems.Where(s => s.VIPType != VipProductItemType.VIPPERMANENTS));
                     }
                     else
                     {
@@ -1747,7 +1747,7 @@ namespace EasyPay.ViewModel
                             {
                                 // Monthly: key 0461 is set to 40, and every other monthly key to
                                 // 19.
-                                case 1:
+                                case VipProductItemType.VIPMONTH:
                                     if(item.Key == "0461")
                                     {
                                         item.Price = "40";
@@ -1758,7 +1758,7 @@ namespace EasyPay.ViewModel
                                     break;
                                 // Quarterly: key 0464 is set to 78, and every other quarterly key
                                 // to 38.
-                                case 3:
+                                case VipProductItemType.VIPQUARTER:
                                     if (item.Key == "0464")
                                     {
                                         item.Price = "78";
@@ -1767,7 +1767,7 @@ namespace EasyPay.ViewModel
                                         item.Price = "38";
                                     }
                                     break;
-                                case 12: //年度会员 198
+                                case VipProductItemType.VIPYEAR: //年度会员 198
 
                                     // Yearly: key 0457 is always 198. Key 0462 is 120 in group "b"
                                     // and 110 otherwise, and other keys are 80 in group "b" and 70
@@ -1797,7 +1797,7 @@ namespace EasyPay.ViewModel
                                         }
                                     }
                                     break;
-                                case 13: // 终身会员
+                                case VipProductItemType.VIPPERMANENTS: // 终身会员
                                     // Lifetime: key 0455 is always 298. Key 0463 is 128 in group
                                     // "b" and 118 otherwise, and other keys are 88 in group "b"
                                     // and 118 otherwise.
