@@ -672,8 +672,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                     }
                     // Shows the HandyControl login dialog in the host registered as
                     // "VIPProductsControl" and waits for its bool result.
-                    var intResult = await Dialog.Show<UserLogin>("VIPProductsControl").Initialize<UserLoginViewModel>(v => { }).GetResultAsync<bool>();
-                    if (IsReadyToBuy || intResult)
+                    var loginResult = await Dialog.Show<UserLogin>("VIPProductsControl").Initialize<UserLoginViewModel>(v => { }).GetResultAsync<bool>();
+                    if (IsReadyToBuy || loginResult)
                     {
                         DoPurchase();
                     }
@@ -1112,9 +1112,9 @@ namespace EasyPay.ViewModel.ControlViewModel
                 // A cached result is reused only while it matches the price. For example, with a
                 // cached PayAmount of 98 and a RealPrice now of "68", the entry is removed and a
                 // new order is requested at 68.
-                if (PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult payResultone))
+                if (PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult cachedPayResult))
                 {
-                    payResult = payResultone;
+                    payResult = cachedPayResult;
                 }
                 //取应付金额.
                 var price = CommonLibrary.Tools.Utils.GetDoubleFromString(SelectedPurchaseItem.RealPrice);
@@ -1173,9 +1173,9 @@ namespace EasyPay.ViewModel.ControlViewModel
                 IsShowProgressBar = true;
                 UserAccountHelper.DefaultAccount.SetWin32PayType(() => { return LoginType.Wechat; });//默认使用微信
                 PayResult payResult = null;
-                if (PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult payResultone))
+                if (PayItemInfos.TryGetValue(SelectedPurchaseItem.StoreID, out PayResult cachedPayResult))
                 {
-                    payResult = payResultone;
+                    payResult = cachedPayResult;
                 }
                 //取应付金额.
                 var price = CommonLibrary.Tools.Utils.GetDoubleFromString(SelectedPurchaseItem.RealPrice);
