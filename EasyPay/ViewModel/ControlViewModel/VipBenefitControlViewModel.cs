@@ -1037,7 +1037,7 @@ namespace EasyPay.ViewModel.ControlViewModel
             // shown.
             if (ProductsPurchaseItems.Count > 0)
             {
-                var keepVipItem = ProductsPurchaseItems.FirstOrDefault(y => y.VIPType.Equals(24));
+                var keepVipItem = ProductsPurchaseItems.FirstOrDefault(y => y.VIPType.Equals(LicenseConfig.VipTypes.Year2));
                 // 缺少对应会员配置时 不弹留客弹窗 兼容本地化配置中的报错
                 if (keepVipItem == null)
                     return;
@@ -1401,7 +1401,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                     case VipProductItemType.VIPPERMANENTS:
                         item.OriginalPrice = $"{price + 50.00}";
                         break;
-                    case 24:
+                    case LicenseConfig.VipTypes.Year2:
                         item.OriginalPrice = $"{price + 20.00}";
                         break;
                     case VipProductItemType.Triennium:
