@@ -442,7 +442,7 @@ namespace EasyPay.ViewModel
                                                   && !c.IsExpired)
                                             .ToList();
 
-            var xxx = availableCoupons.Where(c => c.CouponsType == CouponsType.FullReduction)
+            var fullReductionCoupons = availableCoupons.Where(c => c.CouponsType == CouponsType.FullReduction)
                                         .ToList();
 
             // Discount coupons run before FullReduction coupons, so each full reduction is applied
@@ -451,7 +451,7 @@ namespace EasyPay.ViewModel
                             .ToList()
                             .ForEach(c => discountPrice = c.CaculateDiscount(discountPrice));
 
-            xxx.ForEach(c => discountPrice = c.CaculateDiscount(discountPrice));
+            fullReductionCoupons.ForEach(c => discountPrice = c.CaculateDiscount(discountPrice));
 
             // Stackable coupons are tested here too, so a single one that beats the whole chain
             // still wins.
@@ -475,21 +475,21 @@ namespace EasyPay.ViewModel
         /// <summary>
         /// A null parameter counts as executable; otherwise the coupon's own CanBePickup decides.
         /// </summary>
-        public bool CanPickupCoupons(CouponsBaseModel coupons)
+        public bool CanPickupCoupons(CouponsBaseModel coupon)
         {
-            if (coupons is null)
+            if (coupon is null)
             {
                 return true;
             }
 
-            return coupons.CanBePickup;
+            return coupon.CanBePickup;
         }
-        public void PickupCoupons(CouponsBaseModel coupons)
+        public void PickupCoupons(CouponsBaseModel coupon)
         {
-            if (coupons != null)
+            if (coupon != null)
             {
 
-                coupons.PickUp();
+                coupon.PickUp();
             }
             // Raised after every call, so all pickup buttons re-query CanPickupCoupons and a
             // coupon just picked up can disable its button.
@@ -570,7 +570,7 @@ namespace EasyPay.ViewModel
             Messenger.Default.Send("0", "LoginStatue");
             if (UserLoginStatus == LoginStatus.Fail)
             {
-                bool cught = false;
+                bool loginSucceeded = false;
 
                 //机顶盒模式只能使用默认身份验证自动登录
                 if (UserAccountHelper.IsEvritraLYMode) 
@@ -578,19 +578,19 @@ namespace EasyPay.ViewModel
                     // The first auto-login result is converted to bool and passed to the second
                     // call, whose result decides success.
                     var suc = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false);
-                    cught = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(Convert.ToBoolean(suc));
+                    loginSucceeded = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(Convert.ToBoolean(suc));
                 }
                 else
                 {
                     // Shows the UserLogin dialog in the host identified by WindowKey and waits for
                     // its bool result.
-                    cught = await Dialog.Show<UserLogin>(((BaseUserAccount)UserAccountHelper.DefaultAccount).WindowKey)
+                    loginSucceeded = await Dialog.Show<UserLogin>(((BaseUserAccount)UserAccountHelper.DefaultAccount).WindowKey)
                                         .Initialize<UserLoginViewModel>(v => { })
                                         .GetResultAsync<bool>();
                 }
 
 
-                if (cught)
+                if (loginSucceeded)
                 {
                     // A forever VIP closes the popup with Result true; any other logged-in user
                     // gets the price and a fresh QR code through PriceSelectionChange, since
@@ -685,23 +685,23 @@ namespace EasyPay.ViewModel
                 {
                     IsShowProgressBar = true;
                     UserAccountHelper.DefaultAccount.SetWin32PayType(() => LoginType.EvritraLY);
-                    var li = MaxPrirePayResult;
+                    var payResult = MaxPrirePayResult;
                     var buyItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Key == SelectedPurchaseItem.StoreID);
-                    li = await UserAccountHelper.DefaultAccount.Purchase(buyItem);
+                    payResult = await UserAccountHelper.DefaultAccount.Purchase(buyItem);
 
-                    if (li != null && li.IsSuccess)
+                    if (payResult != null && payResult.IsSuccess)
                     {
-                        ProcessResult(li);
-                        PurchaseOrder = li.PurchaseOrder;
+                        ProcessResult(payResult);
+                        PurchaseOrder = payResult.PurchaseOrder;
                         IsShowProgressBar = false;
                         return;
                     }
 
-                    li = await UserAccountHelper.DefaultAccount.Purchase(buyItem);
-                    if (li != null && li.IsSuccess)
+                    payResult = await UserAccountHelper.DefaultAccount.Purchase(buyItem);
+                    if (payResult != null && payResult.IsSuccess)
                     {
-                        ProcessResult(li);
-                        PurchaseOrder = li.PurchaseOrder;
+                        ProcessResult(payResult);
+                        PurchaseOrder = payResult.PurchaseOrder;
                         IsShowProgressBar = false;
                     }
                 }
@@ -727,9 +727,9 @@ namespace EasyPay.ViewModel
                 qRCodeModel.payResult = payResult;
                 qRCodeModel.purchaseItem = SelectedPurchaseItem;
                 qRCodeModel.CreateTime = DateTime.Now;
-                QRCodeModel qRCodeModel1 = UserAccountHelper.ListQRCode.Find(x => x.purchaseItem.StoreID == SelectedPurchaseItem.StoreID);
-                if (qRCodeModel1 !=null)
-                    UserAccountHelper.ListQRCode.Remove(qRCodeModel1);
+                QRCodeModel oldQRCodeModel = UserAccountHelper.ListQRCode.Find(x => x.purchaseItem.StoreID == SelectedPurchaseItem.StoreID);
+                if (oldQRCodeModel !=null)
+                    UserAccountHelper.ListQRCode.Remove(oldQRCodeModel);
                 UserAccountHelper.ListQRCode.Add(qRCodeModel);
             }
             else
