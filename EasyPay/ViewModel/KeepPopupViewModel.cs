@@ -575,10 +575,10 @@ namespace EasyPay.ViewModel
                 //机顶盒模式只能使用默认身份验证自动登录
                 if (UserAccountHelper.IsEvritraLYMode) 
                 {
-                    // The first auto-login result is converted to bool and passed to the second
+                    // The first auto-login result is passed as isAutoLogin to the second
                     // call, whose result decides success.
                     var suc = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false);
-                    loginSucceeded = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(Convert.ToBoolean(suc));
+                    loginSucceeded = await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(suc);
                 }
                 else
                 {
@@ -851,7 +851,7 @@ namespace EasyPay.ViewModel
 
 
 
-                account.NotifyPurchased((int)((double)purchaseInfo.DigitalPrice * 100),
+                account.NotifyPurchased((int)(purchaseInfo.DigitalPrice * 100),
                                 "CNY",
                                 purchaseInfo.VIPType ?? 0,
                                 PayChannel,
