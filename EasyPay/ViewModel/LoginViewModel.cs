@@ -314,10 +314,10 @@ namespace EasyPay.ViewModel
                 return LoginType.ALI;
             });
 
-            var flag = await UserAccountHelper.DefaultAccount.ThirdPartLoginAsync();
+            var loginSucceeded = await UserAccountHelper.DefaultAccount.ThirdPartLoginAsync();
             // On failure the dialog stays open so the user can retry or choose WeChat instead, and
             // Result stays false.
-            if (flag)
+            if (loginSucceeded)
             {
                 Result = true;
                 CloseAction?.Invoke();
@@ -335,9 +335,9 @@ namespace EasyPay.ViewModel
             {
                 return LoginType.Wechat;
             });
-            var flag = await UserAccountHelper.DefaultAccount.ThirdPartLoginAsync();
+            var loginSucceeded = await UserAccountHelper.DefaultAccount.ThirdPartLoginAsync();
             // The dialog closes with Result true only after a successful login.
-            if (flag)
+            if (loginSucceeded)
             {
                 Result = true;
                 CloseAction?.Invoke();
