@@ -95,19 +95,19 @@ namespace EasyPay
         }
 
         #region OAuth2登录授权服务器的微信接口
-        private bool GetWeChatUserKeyByUserID(string userID)
+        private bool GetWeChatUserKeyByCode(string code)
         {
             RestRequest request = new RestRequest(AddParamToURL("https://api.weixin.qq.com/sns/oauth2/access_token?grant_type=authorization_code"
                 , new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
                 , new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret)
-                , new KeyValuePair<string, string>("code", userID))
+                , new KeyValuePair<string, string>("code", code))
                 );
             request.OnBeforeDeserialization = (resp) =>
             {
                 resp.ContentType = @"application/json";
             };
-            WechatLoginJsonModel SucUserKey = restClient.Get<WechatLoginJsonModel>(request).Data;
-            UserKey = SucUserKey?.openid;
+            WechatLoginJsonModel wechatLoginJsonModel = restClient.Get<WechatLoginJsonModel>(request).Data;
+            UserKey = wechatLoginJsonModel?.openid;
             return UserKey != null;
         }
         #endregion
@@ -299,12 +299,12 @@ namespace EasyPay
             }
             else
             {
-                var b = url.OriginalString.Contains("https://pay.payservice.example") && url.AbsolutePath == "/";
-                if (b)
+                var isMatch = url.OriginalString.Contains("https://pay.payservice.example") && url.AbsolutePath == "/";
+                if (isMatch)
                 {
                     InternetSetOption(IntPtr.Zero, 0x2A, IntPtr.Zero, 0);
                 }
-                return b;
+                return isMatch;
             }
         }
 
@@ -396,8 +396,7 @@ namespace EasyPay
                 IRestResponse<LantanexWrapPrivilegeJsonModel> restResponse = restClient.Post<LantanexWrapPrivilegeJsonModel>(request);
                 if (IsResultOK(restResponse))
                 {
-                    LantanexWrapPrivilegeJsonModel Privileges = restResponse.Data;
-                    this.Privileges = Privileges.data.Select((LantanexPrivilegeJsonModel v) => new PrivilegeItem()
+                    this.Privileges = restResponse.Data.data.Select((LantanexPrivilegeJsonModel v) => new PrivilegeItem()
                     {
                         Key = v.functionId,
                         Price = v.price.ToString(),
@@ -559,14 +558,14 @@ namespace EasyPay
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("falseName", falseUserName);
         }
 
-        protected string GetPurchaseQRCode(Model.PrivilegeItem privilegeItem, Enums.LoginType userAccountType, out string ErrorMsg)
+        protected string GetPurchaseQRCode(Model.PrivilegeItem privilegeItem, Enums.LoginType payType, out string ErrorMsg)
         {
             ErrorMsg = "";
             DirectoryInfo Root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             string strAttach = UserAccountHelper.FirstLaunchTime + "-" + Root.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
             if (UserAccountHelper.IsEvritraLYMode)
             {
-                RestRequest request1 = new RestRequest(AccountConfig.CreatePaymentUrl, Method.POST, DataFormat.Json);
+                RestRequest paymentRequest = new RestRequest(AccountConfig.CreatePaymentUrl, Method.POST, DataFormat.Json);
                 CreatePaymentModel createPaymentModel = new CreatePaymentModel()
                 {
                     userId = LyUserInfo.Instance.EvritraID,
@@ -582,17 +581,17 @@ namespace EasyPay
                     installDate = strAttach,
                     ver = AccountConfig.Lantanex_AUTH_PackageVersionCode
                 };
-                request1.AddJsonBody(createPaymentModel);
+                paymentRequest.AddJsonBody(createPaymentModel);
 
-                var htmlMessage = restClient.Post<HttpPurchaseMessageModel>(request1);
+                var paymentResponse = restClient.Post<HttpPurchaseMessageModel>(paymentRequest);
 
-                if (htmlMessage.IsSuccessful)
+                if (paymentResponse.IsSuccessful)
                 {
                     try
                     {
-                        OrderNo = htmlMessage.Data.data?.tradeNo;
+                        OrderNo = paymentResponse.Data.data?.tradeNo;
                         AddOrder(OrderNo);
-                        return htmlMessage.Data.data?.tradeUrl;
+                        return paymentResponse.Data.data?.tradeUrl;
                     }
                     catch (Exception e2)
                     {
@@ -601,7 +600,7 @@ namespace EasyPay
                 }
                 else
                 {
-                    ErrorMsg = htmlMessage.Data?.msg ?? "";
+                    ErrorMsg = paymentResponse.Data?.msg ?? "";
                     return "";
                 }
             }            
@@ -609,7 +608,7 @@ namespace EasyPay
             { 
                 if (privilegeItem.Key == "0461")
                 {
-                    return GetProudctFunctionCode(privilegeItem, userAccountType);
+                    return GetProudctFunctionCode(privilegeItem, payType);
                 }
                 else
                 {
@@ -617,7 +616,7 @@ namespace EasyPay
                     LantanexJsonModel lantanexJsonModelForQRCode = LantanexJsonModel.GetPayQRCodeModel(User.UserName, privilegeItem.DigitalPrice.ToString(),
                 privilegeItem.Title + "-" + AccountConfig.Lantanex_ChannelName, privilegeItem.VIPType.Value);
                     string url = string.Empty;
-                    if (userAccountType == Enums.LoginType.Wechat)
+                    if (payType == Enums.LoginType.Wechat)
                     {
                         lantanexJsonModelForQRCode.attach = strAttach;
                         url = @"https://pay.payservice.example/appPay/api/weixin/order/getQrCode";
@@ -632,7 +631,7 @@ namespace EasyPay
                     var restResponse = restClient.Post<LantanexWrapPurchaseJsonModel>(restRequest);
                     if (IsResultOK(restResponse))
                     {
-                        if (userAccountType == Enums.LoginType.Wechat)
+                        if (payType == Enums.LoginType.Wechat)
                         {
                             OrderNo = restResponse.Data.data.outTradeId;
                         }
@@ -719,7 +718,7 @@ namespace EasyPay
             return false;
         }
 
-        public string GetProudctFunctionCode(Model.PrivilegeItem privilegeItem, Enums.LoginType userAccountType)
+        public string GetProudctFunctionCode(Model.PrivilegeItem privilegeItem, Enums.LoginType payType)
         {
             try
             {
@@ -728,7 +727,7 @@ namespace EasyPay
                 LantanexJsonModel lantanexJsonModelForQRCode = LantanexJsonModel.GetPayQRCodeModel(User.UserName, privilegeItem.DigitalPrice.ToString(),
                 privilegeItem.Title + "-" + AccountConfig.Lantanex_ChannelName, 1);
                 string url = string.Empty;
-                if (userAccountType == Enums.LoginType.Wechat)
+                if (payType == Enums.LoginType.Wechat)
                 {
                     lantanexJsonModelForQRCode.attach = strAttach;
                     url = @"https://pay.payservice.example/appPay/api/weixin/order/getQrCode";
@@ -754,7 +753,7 @@ namespace EasyPay
                 var restResponse = restClient.Post<LantanexWrapPurchaseJsonModel>(restRequest);
                 if (IsResultOK(restResponse))
                 {
-                    if (userAccountType == Enums.LoginType.Wechat)
+                    if (payType == Enums.LoginType.Wechat)
                     {
                         OrderNo = restResponse.Data.data.outTradeId;
                     }
@@ -829,7 +828,7 @@ namespace EasyPay
             if (LoginType == Enums.LoginType.Wechat)
             {
                 string code = Get3rdUserPrimaryKeyValueByName(URL, "code");
-                if (code != null && GetWeChatUserKeyByUserID(code))
+                if (code != null && GetWeChatUserKeyByCode(code))
                 {
                     LantanexJsonModel lantanexJsonModelForUserInfo = LantanexJsonModel.GetWechatUserInfoModel(UserKey);
                     return GetUserInfo(lantanexJsonModelForUserInfo);
@@ -856,7 +855,7 @@ namespace EasyPay
         /// <returns></returns>
         protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimayKeyName)
         {
-            string SucStr = URL.Query.Replace(@"?", "").Split('&').FirstOrDefault((string v) =>
+            string keyValuePair = URL.Query.Replace(@"?", "").Split('&').FirstOrDefault((string v) =>
             {
                 if (!string.IsNullOrWhiteSpace(v))
                 {
@@ -868,8 +867,8 @@ namespace EasyPay
                 }
                 return false;
             });
-            if (SucStr == null) return null;
-            return SucStr.Split('=')[1];
+            if (keyValuePair == null) return null;
+            return keyValuePair.Split('=')[1];
         }
         #endregion
 
@@ -973,7 +972,7 @@ namespace EasyPay
                 if (NetWorkHelp.IsConnectInternet())
                 {
                     //有网络状态下
-                    if (initReult == 0)
+                    if (initReult == (int)LyHelper.LYErrorCode.RESULTCODE_SUCCESS)
                     {
                         //首次调用登录，如失败请根据错误返回值重试或者反馈给乐易
                         //获取当前用户登录信息，包含用户UserId及用户Token信息，如用户未登录，将会走登录流程
@@ -997,11 +996,11 @@ namespace EasyPay
                             var signDataDictionary = JsonConvert.DeserializeObject<SortedDictionary<string, string>>(JsonConvert.SerializeObject(baseModel));
                             baseModel.sign = TorlaVexZip.LySdk.ApiSign.SignGenereate.CreateRequestMySign(signDataDictionary);
                             restRequest.AddJsonBody(baseModel);
-                            IRestResponse<LySdk.HttpMessageModel> SucMessageModel =
+                            IRestResponse<LySdk.HttpMessageModel> evritraIDResponse =
                                 restClient.Post<LySdk.HttpMessageModel>(restRequest);
-                            if (SucMessageModel.IsSuccessful)
+                            if (evritraIDResponse.IsSuccessful)
                             {
-                                LyUserInfo.Instance.EvritraID = SucMessageModel.Data.data;
+                                LyUserInfo.Instance.EvritraID = evritraIDResponse.Data.data;
                                 return await GetUserInfo(true);
                             }
                         }
@@ -1031,7 +1030,7 @@ namespace EasyPay
                         {
                             //非自动登录才会报错提示
                             //7005服务器后台认证异常
-                            if (initReult == 7005)
+                            if (initReult == (int)LyHelper.LYErrorCode.ERROR_AUTHORIZEFAILED)
                             {
                                 MessageBox.Show("后台认证失败\r\n请检查以下情况后重启软件再次尝试: \r\n\r\n1.检查系统日期是否准确，如不正确请同步时间。\r\n" +
                                                 "2.检查电脑是否开启VPN，如果有使用请先断开VPN加速器。\r\n\r\n如尝试以上方法后都未解决，请点击上方扫码联系公众号客服");
