@@ -48,9 +48,9 @@ namespace EasyPay.JsonModel
 
         protected virtual string GetSign(Dictionary<string, object> signPairs)
         {
-            var tempRequestData = AsciiDictionary(signPairs);
+            var sortedSignPairs = AsciiDictionary(signPairs);
             StringBuilder sb = new StringBuilder();
-            foreach (var item in tempRequestData)
+            foreach (var item in sortedSignPairs)
             {
                 // Produces, for example,
                 // noncestr=…&packageName=…&singleAmount=15&timestamp=…&userId=…&vipType=1& and
@@ -58,8 +58,7 @@ namespace EasyPay.JsonModel
                 sb.Append(item.Key + "=" + Uri.EscapeDataString(item.Value.ToString()) + "&");
             }
             sb.Append("key=" + AccountConfig.Lantanex_AUTH_Salt);
-            string sign = GetMD5WithString(sb.ToString()).ToUpper();
-            return sign;
+            return GetMD5WithString(sb.ToString()).ToUpper();
         }
 
         protected abstract Dictionary<string, object> SetSignParameters(string userId,double singleAmount);

@@ -107,13 +107,11 @@ namespace EasyPay.JsonModel
         public static ZenveTorParamByAliModel GetStatisticsData()
         {
             //统计相关参数
-            ZenveTorParamByAliModel netPowParamByAliModel =
-                    BelviLixParamFactory.Instance.GetModelByPurchaseByAli(PurchaseEventParamModel.PurchaseCategory.Vip,
-                        0,
-                        "CNY", "ali", "直接购买", true, "支付宝签约", "");
             // The statistics model carries category Vip, amount 0 and CNY, whatever the plan
             // costs.
-            return netPowParamByAliModel; 
+            return BelviLixParamFactory.Instance.GetModelByPurchaseByAli(PurchaseEventParamModel.PurchaseCategory.Vip,
+                        0,
+                        "CNY", "ali", "直接购买", true, "支付宝签约", "");
         }
     }
 }

@@ -68,7 +68,7 @@ namespace EasyPay.JsonModel
         {
             // These values arrive after signing, so only the amount, user id, nonce and timestamp
             // are covered by sign.
-            var alipaySigningModel = new AlipaySigningModel(userId,configModel.SingleAmount)
+            return new AlipaySigningModel(userId,configModel.SingleAmount)
             {
                 accessToken= accessToken,
                 singleAmount = configModel.SingleAmount,
@@ -85,7 +85,6 @@ namespace EasyPay.JsonModel
                 appVersion=AccountConfig.Lantanex_AUTH_PackageVersionCode,
                 executeTimeOffSet= configModel.ExecuteTimeOffSet,
             };
-            return alipaySigningModel;
         }
     }
 }

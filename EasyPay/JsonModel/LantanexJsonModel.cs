@@ -85,8 +85,7 @@ namespace EasyPay.JsonModel
             // uppercased to 32 hex characters.
             string signStr = "noncestr=" + noncestr + "&" + "timestamp=" + timestamp + "&key="
                 + AccountConfig.Lantanex_AUTH_Salt;
-            signStr = GetMD5WithString(signStr).ToUpper();
-            return signStr;
+            return GetMD5WithString(signStr).ToUpper();
         }
         
         public string GetMD5WithString(string source)
@@ -123,7 +122,7 @@ namespace EasyPay.JsonModel
             // Price fills both total_fee and total_amount, Subject fills both subject and body,
             // and both app id fields are set. These values come after signing and are not covered
             // by sign.
-            var payqrcodemodel = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 appid="<WECHAT_APP_ID>",
                 app_id = AccountConfig.ALILogin_WebURL_Arg_APPID,
@@ -135,7 +134,6 @@ namespace EasyPay.JsonModel
                 total_amount=Price,
                 spbill_create_ip = "192.168.11.84"//这里可以写ip
             };
-            return payqrcodemodel;
         }
 
         /// <summary>
@@ -146,11 +144,10 @@ namespace EasyPay.JsonModel
         public static LantanexJsonModel GetPriceItemModel(string[] priceIds)
         {
             // Only the function ids are set beyond the signed nonce and timestamp.
-            LantanexJsonModel priceItemModel = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 functionIds = priceIds//决策树的ids
             };
-            return priceItemModel;
         }
 
         /// <summary>
@@ -160,32 +157,29 @@ namespace EasyPay.JsonModel
         /// <returns></returns>
         public static LantanexJsonModel GetUserTokenLoginModel(string token)
         {
-            LantanexJsonModel userInfoModel = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 accessToken = token
             };
-            return userInfoModel;
         }
         public static LantanexJsonModel GetALIUserInfoModel(string aliUserID)
         {
             // The fixed loginPlatform value ALI marks an Alipay user lookup, in contrast to WX
             // below.
-            LantanexJsonModel userInfoModel = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 aliUserId = aliUserID,
                 loginPlatform = "ALI"
             };
-            return userInfoModel;
         }
         public static LantanexJsonModel GetWechatUserInfoModel(string weChatUserID)
         {
             // The fixed loginPlatform value WX pairs the openId with a WeChat lookup.
-            LantanexJsonModel userInfoModel = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 openId = weChatUserID,
                 loginPlatform = "WX"
             };
-            return userInfoModel;
         }
 
     }
