@@ -393,8 +393,7 @@ namespace EasyPay
         {
             if (Privileges.Count() == 0)
                 return;
-            var orderprice=UserAccountHelper.DefaultAccount.Privileges.OrderByDescending(v => v.DigitalPrice);
-            Privileges= orderprice.ToArray();
+            Privileges= UserAccountHelper.DefaultAccount.Privileges.OrderByDescending(v => v.DigitalPrice).ToArray();
         }
 
 		public abstract Task<bool> GetUserInfo(bool ChangeLoginStatus);

@@ -223,11 +223,11 @@ namespace EasyPay
                     // The interval is 30 milliseconds, so tick handlers run roughly 33 times a
                     // second and should be cheap.
                     CouponCountDownTimer.Interval = new TimeSpan(0, 0, 0, 0, 30);
-                    CouponCountDownTimer.Tick += (a, b) =>
+                    CouponCountDownTimer.Tick += (sender, e) =>
                     {
                         // The null-conditional invoke lets the timer keep ticking when nothing is
                         // subscribed.
-                        CountdownTask?.Invoke(a, b);
+                        CountdownTask?.Invoke(sender, e);
                     };
                     CouponCountDownTimer.Start();
                 }
@@ -503,13 +503,12 @@ namespace EasyPay
             // current price, so OriginalPrice 99 and Price 49 give "¥99", 49 and 49.
             foreach (var p in DefaultAccount.Privileges.Where(item => item.Key == "0461").ToArray())
             {
-                var title = p.Title;
                 PurchaseItemOneToOneServer = new PurchaseItem()
                 {
                     Price = "¥" + p.OriginalPrice,
                     RealPrice = p.Price,
                     DisplayPrice = p.Price,
-                    Name = title,
+                    Name = p.Title,
                     StoreID = p.Key,
                     VIPType = p.VIPType,
                     Key = p.Key
