@@ -48,8 +48,7 @@ namespace EasyPay.Utils
             // returns empty text leaves the content empty, so the next lookup retries.
             try
             {
-                var str =     HttpHelp.GetHtmlContent(Url);
-                this.PriceConfigContent = str; 
+                this.PriceConfigContent = HttpHelp.GetHtmlContent(Url);
             }
             catch (Exception ex)
             {
@@ -72,21 +71,20 @@ namespace EasyPay.Utils
             {
                 if (String.IsNullOrEmpty(PriceConfigContent))
                 {
-                    var str = HttpHelp.GetHtmlContent(Url);
-                    this.PriceConfigContent = str;
+                    this.PriceConfigContent = HttpHelp.GetHtmlContent(Url);
 
                 }
 
-                if (JObject.Parse(PriceConfigContent).TryGetValue(Platform, out JToken speicalstore))
+                if (JObject.Parse(PriceConfigContent).TryGetValue(Platform, out JToken platformToken))
                 {
-                    var speicalstoreJO = speicalstore as JObject;
+                    var platformObject = platformToken as JObject;
 
-                    if (speicalstoreJO != null && speicalstoreJO.TryGetValue(ControlName, out JToken androidProJToken))
+                    if (platformObject != null && platformObject.TryGetValue(ControlName, out JToken controlToken))
                     {
-                        var androidProJObject = androidProJToken as JObject;
-                        if (androidProJObject != null && androidProJObject.TryGetValue(VipType, out JToken defaultJToken))
+                        var controlObject = controlToken as JObject;
+                        if (controlObject != null && controlObject.TryGetValue(VipType, out JToken priceToken))
                         {
-                            return defaultJToken.ToString();
+                            return priceToken.ToString();
                         }
                     }
                 }

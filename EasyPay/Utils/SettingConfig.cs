@@ -124,11 +124,11 @@ namespace EasyPay.Utils
                 return true;
             }
 
-            DateTime starDate = DateTime.Now;
-            DateTime endDate = Convert.ToDateTime(this.LastLaunchDate);
+            DateTime now = DateTime.Now;
+            DateTime lastLaunch = Convert.ToDateTime(this.LastLaunchDate);
 
 
-            if (starDate.CompareTo(endDate) <= 0)
+            if (now.CompareTo(lastLaunch) <= 0)
             {
                 return true;
             }
