@@ -14,7 +14,7 @@ namespace EasyPay
         public static string Lantanex_AUTH_PackageVersionCode { get; set; }
 
         /// <summary>
-        /// 乐易联运下单地址（文件中未给出真实地址，此为占位）
+        /// 乐易联运下单地址
         /// </summary>
         public static string CreatePaymentUrl { get; } = "https://lid.evritra.example/api/pay/createPayment";
     }

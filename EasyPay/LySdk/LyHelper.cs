@@ -20,7 +20,7 @@ namespace EasyPay.LySdk
             ERROR_AUTHORIZEFAILED = 7005
         }
 
-        // 商户信息与乐易服务地址：文件中未给出真实值，此为占位
+        // 商户信息与乐易服务地址
         public static string MchId { get; } = "<LY_MCH_ID>";
         public static string AppId { get; } = "<LY_APP_ID>";
         public static string Key { get; } = "<LY_KEY>";
