@@ -401,8 +401,7 @@ namespace CouponsMg.Coupons
 
         internal virtual double CaculateDiscount(double price)
         {
-            double discountPrice = 0;
-            return discountPrice;
+            return 0;
         }
 
         internal void CheckCouponsState()

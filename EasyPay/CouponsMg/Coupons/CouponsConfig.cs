@@ -454,8 +454,7 @@ namespace CouponsMg.Coupons
                     using System.Net.WebResponse wResponse = wRequest.GetResponse();
                     System.IO.Stream stream = wResponse.GetResponseStream();
 
-                    var encode = Encoding.UTF8;
-                    var reader = new System.IO.StreamReader(stream, encode);
+                    var reader = new System.IO.StreamReader(stream, Encoding.UTF8);
                     htmlStr = reader.ReadToEnd();
 
                     reader.Close();
