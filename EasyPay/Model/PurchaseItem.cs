@@ -544,8 +544,7 @@ namespace EasyPay.Model
                     case (int)SchemeVipType.OneMonth:
                         // {0:C2} inserts the current culture's currency symbol before "元".
                         // Example: 30 / 30 = 1, shown as the symbol followed by 1.00.
-                        double cha = digitalRealPrice / 30;
-                        this.SloganText = string.Format("低至每天{0:C2}元", cha);
+                        this.SloganText = string.Format("低至每天{0:C2}元", digitalRealPrice / 30);
                         break;
                     case (int)SchemeVipType.ThreeMonth:
                         if (ActivityHelp.Is618ActivityGroupB)
@@ -555,8 +554,7 @@ namespace EasyPay.Model
                         else
                         {
                             // Example: 45 / 90 days = 0.50 per day.
-                            double chaNew = digitalRealPrice / 90;
-                            this.SloganText = string.Format("低至每天{0:C2}元", chaNew);
+                            this.SloganText = string.Format("低至每天{0:C2}元", digitalRealPrice / 90);
                         }
                         break;
                     case (int)SchemeVipType.SixMonth:
@@ -571,8 +569,7 @@ namespace EasyPay.Model
                         else
                         {
                             // Example: 90 / 180 days = 0.50 per day.
-                            double chaNew = digitalRealPrice / 180;
-                            this.SloganText = string.Format("低至每天{0:C2}元", chaNew);
+                            this.SloganText = string.Format("低至每天{0:C2}元", digitalRealPrice / 180);
                         }
                         break;
                     case (int)SchemeVipType.OneYear:
@@ -583,8 +580,7 @@ namespace EasyPay.Model
                         else
                         {
                             // Example: 73 / 365 days = 0.20 per day.
-                            double chaNew = digitalRealPrice / 365;
-                            this.SloganText = string.Format("低至每天{0:C2}元", chaNew);
+                            this.SloganText = string.Format("低至每天{0:C2}元", digitalRealPrice / 365);
                         }
                         break;
                     case (int)SchemeVipType.TwoYear:
@@ -595,8 +591,7 @@ namespace EasyPay.Model
                         else
                         {
                             // Example: 146 / 730 days = 0.20 per day.
-                            double chaNew = digitalRealPrice / 730;
-                            this.SloganText = string.Format("低至每天{0:C2}元", chaNew);
+                            this.SloganText = string.Format("低至每天{0:C2}元", digitalRealPrice / 730);
                         }
                         break;
                     // These types leave the slogan unchanged.
@@ -608,8 +603,7 @@ namespace EasyPay.Model
                         // Example: 219 with LimitedNumber 2 gives 219 / 2190 = 0.100.
                         // LimitedNumber is read only when RealPrice or VIPType is set, so changing
                         // it later does not refresh the slogan.
-                        double chaNew1 = digitalRealPrice / (1095 * LimitedNumber);
-                        this.SloganText = string.Format("低至每天每台{0:C3}元", chaNew1);
+                        this.SloganText = string.Format("低至每天每台{0:C3}元", digitalRealPrice / (1095 * LimitedNumber));
                         break;
                     case (int)SchemeVipType.DoubleEleven:
                         // Any 618 group overrides the Double Eleven wording.
