@@ -165,7 +165,7 @@ namespace EasyPay.ViewModel.Activity
         /// Unsubscribes before closing, so the handler runs once and the account event no longer
         /// holds this view model.
         /// </summary>
-        private void DefaultAccount_VipPurchased(int arg1, string arg2, int arg3, string arg4, string arg5, bool arg6, string arg7, bool arg8, string arg9)
+        private void DefaultAccount_VipPurchased(int amount, string unit, int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
             this.CloseAction.Invoke();
