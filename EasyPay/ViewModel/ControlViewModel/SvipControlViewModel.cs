@@ -787,7 +787,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                         {
                             switch (privilegeItem.VIPType.Value)
                             {
-                                case 36:
+                                case VipProductItemType.Triennium:
                                     // A VIPType of 36 is listed only for key "0406". Other items
                                     // of that type are dropped.
                                     if (privilegeItem.Key == "0406")
@@ -819,7 +819,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                         Key = privilegeItem.Key,
                                     });
                                     break;
-                                case 7:
+                                case VipProductItemType.TryWeek:
                                     title = GetI18NString("VIP_Week");
                                     ProductsPurchaseItems.Add(new PurchaseItem()
                                     {
@@ -835,7 +835,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                 // This case builds the "¥" text from Price instead of
                                 // OriginalPrice. It also swaps the title to VIP_Quarter for
                                 // Is618ActivityGroupC.
-                                case 6:
+                                case VipProductItemType.HALFYEAR:
                                     title = GetI18NString("VIP_SixMonths");
                                     if (ActivityHelp.Is618ActivityGroupC)
                                     {
@@ -852,7 +852,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                         Key = privilegeItem.Key,
                                     });
                                     break;
-                                case 1:
+                                case VipProductItemType.VIPMONTH:
                                     title = GetI18NString("VIP_Month");
                                     ProductsPurchaseItems.Add(new PurchaseItem()
                                     {
@@ -865,7 +865,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                         Key = privilegeItem.Key,
                                     });
                                     break;
-                                case 3:
+                                case VipProductItemType.VIPQUARTER:
                                     title = GetI18NString("VIP_Quarter");
                                     // Types 3, 12 and 13 are wired through AddPurchaseItem, so
                                     // they can trigger a rebuild. Only type 13 is flagged
@@ -884,7 +884,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                     AddPurchaseItem(ref purchaseItem3);
                                     ProductsPurchaseItems.Add(purchaseItem3);
                                     break;
-                                case 12:
+                                case VipProductItemType.VIPYEAR:
                                     title = GetI18NString("VIP_Year");
                                     PurchaseItem purchaseItem4 = new PurchaseItem()
                                     {
@@ -900,7 +900,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                     AddPurchaseItem(ref purchaseItem4);
                                     ProductsPurchaseItems.Add(purchaseItem4);
                                     break;
-                                case 13:
+                                case VipProductItemType.VIPPERMANENTS:
                                     title = GetI18NString("VIP_Fever");
                                     PurchaseItem purchaseItem = new PurchaseItem()
                                     {
