@@ -886,7 +886,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                                     break;
                                 case VipProductItemType.VIPYEAR:
                                     title = GetI18NString("VIP_Year");
-                                    PurchaseItem purchaseItem4 = new PurchaseItem()
+                                    PurchaseItem purchaseItem12 = new PurchaseItem()
                                     {
                                         Price = "¥" + privilegeItem.OriginalPrice,
                                         RealPrice = privilegeItem.Price,
@@ -897,12 +897,12 @@ namespace EasyPay.ViewModel.ControlViewModel
                                         Key = privilegeItem.Key,
                                         IsRecommand = false
                                     };
-                                    AddPurchaseItem(ref purchaseItem4);
-                                    ProductsPurchaseItems.Add(purchaseItem4);
+                                    AddPurchaseItem(ref purchaseItem12);
+                                    ProductsPurchaseItems.Add(purchaseItem12);
                                     break;
                                 case VipProductItemType.VIPPERMANENTS:
                                     title = GetI18NString("VIP_Fever");
-                                    PurchaseItem purchaseItem = new PurchaseItem()
+                                    PurchaseItem purchaseItem13 = new PurchaseItem()
                                     {
                                         Price = "¥" + privilegeItem.OriginalPrice,
                                         RealPrice = privilegeItem.Price,
@@ -913,8 +913,8 @@ namespace EasyPay.ViewModel.ControlViewModel
                                         Key = privilegeItem.Key,
                                         IsRecommand = true
                                     };
-                                    AddPurchaseItem(ref purchaseItem);
-                                    ProductsPurchaseItems.Add(purchaseItem);
+                                    AddPurchaseItem(ref purchaseItem13);
+                                    ProductsPurchaseItems.Add(purchaseItem13);
                                     break;
                                 // These types produce no plan here. A plan with VIPType 24, which
                                 // OnClose looks for, can therefore only come from the win32
