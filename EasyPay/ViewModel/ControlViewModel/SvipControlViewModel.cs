@@ -551,7 +551,7 @@ namespace EasyPay.ViewModel.ControlViewModel
         /// </summary>
         void DefaultAccount_VipPurchased(int amount, string unit, int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
-            ((BaseUserAccount)UserAccountHelper.DefaultAccount).IsHasShowVip = false;
+            UserAccountHelper.DefaultAccount.IsHasShowVip = false;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
             CloseAction?.Invoke();
         }
@@ -569,7 +569,7 @@ namespace EasyPay.ViewModel.ControlViewModel
             this.Result = true;
             Application.Current.Dispatcher.Invoke(() =>
             {
-                ((BaseUserAccount)UserAccountHelper.DefaultAccount).IsHasShowVip = false;
+                UserAccountHelper.DefaultAccount.IsHasShowVip = false;
 
                 this.CloseAction?.Invoke();
 
@@ -1030,7 +1030,7 @@ namespace EasyPay.ViewModel.ControlViewModel
                         });
                         // Result is set to true after the popup closes, whatever the popup
                         // returned.
-                        bool result = await keepPop.GetResultAsync<bool>();
+                        await keepPop.GetResultAsync<bool>();
 
                         this.Result = true;
                     }
