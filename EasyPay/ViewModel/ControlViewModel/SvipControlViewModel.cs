@@ -661,7 +661,7 @@ namespace EasyPay.ViewModel.ControlViewModel
         }
 
         /// <summary>
-        /// The plan list is rebuilt only on Suc. Wait and Fail just update the spinner and reload
+        /// The plan list is rebuilt only on Suc. Loading and Fail just update the spinner and reload
         /// flags through the GetPrivilegeStatus setter.
         /// </summary>
         public void GetPrivilegeMessage()
