@@ -336,9 +336,9 @@ namespace EasyPay.ViewModel.ControlViewModel
                     // second Purchase call runs only when that replacement is null.
                     if (!purchaseResult.IsSuccess)
                     {
-                        if (this.PayItemInfos.TryGetValue(this.SelectedPurchaseItem.StoreID, out var v2))
+                        if (this.PayItemInfos.TryGetValue(this.SelectedPurchaseItem.StoreID, out var cachedResult))
                         {
-                            purchaseResult = v2;
+                            purchaseResult = cachedResult;
                         }
                         if (purchaseResult is null)
                         {
