@@ -208,8 +208,6 @@ namespace EasyPay.ViewModel.ControlViewModel
 
         private void TabSelectionChanged()
         {
-            var selectTabIndex = this.SelectIndexTab;
-           
         }
 
         /// <summary>
