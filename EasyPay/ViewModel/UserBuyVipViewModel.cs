@@ -37,8 +37,7 @@ namespace EasyPay.ViewModel
 
     /// <summary>
     /// SelectedPurchaseItem, ProductsPurchaseItems, EnterprisePurchaseItems,
-    /// OneToOneServerPurchaseItems, CloseAction and Result are not declared here, so they come from
-    /// VipBaseViewModel. Every flow below reads SelectedPurchaseItem.StoreID to find the matching
+    /// OneToOneServerPurchaseItems, CloseAction and Result come from VipBaseViewModel. Every flow below reads SelectedPurchaseItem.StoreID to find the matching
     /// PrivilegeItem and cache entries, so a selected item must have a StoreID that exists in the
     /// account's privilege list.
     /// </summary>

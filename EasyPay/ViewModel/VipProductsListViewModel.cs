@@ -32,8 +32,8 @@ namespace EasyPay.ViewModel
 {
     /// <summary>
     /// Inherits SelectedPurchaseItem, the three purchase item collections, Result, CloseAction and
-    /// the OnProductPriceChanged hook, because they are used here unqualified but not declared in
-    /// this class; this class fills and switches those collections and reacts to price changes.
+    /// the OnProductPriceChanged hook from VipBaseViewModel; this class fills and switches those
+    /// collections and reacts to price changes.
     /// </summary>
     public class VipProductsListViewModel : VipBaseViewModel
     {
