@@ -42,13 +42,13 @@ namespace ZenveTor.Utils
             Type type = typeof(T);
             T t = new T();
             PropertyInfo[] propertys = type.GetProperties();
-            string tmp = string.Empty;
+            string text = string.Empty;
             object ret = null;
             foreach (PropertyInfo p in propertys)
             {
                 if (dic.ContainsKey(p.Name))
                 {
-                    tmp = (string)dic[p.Name] ?? string.Empty;
+                    text = (string)dic[p.Name] ?? string.Empty;
                     object defaultValue;
                     if (p.PropertyType.Name.Equals("String"))
                     {
@@ -59,7 +59,7 @@ namespace ZenveTor.Utils
                         defaultValue = new bool();
                         // Only "1" or "on" become true; "on" gives "True" and "yes" gives "False"
                         // before conversion.
-                        tmp = (tmp.Equals("1") || tmp.Equals("on")).ToString();
+                        text = (text.Equals("1") || text.Equals("on")).ToString();
                     }
                     else if (p.PropertyType.Name.Equals("Decimal"))
                     {
@@ -75,13 +75,13 @@ namespace ZenveTor.Utils
 
                     if (p.PropertyType.IsGenericType == false)
                     {
-                        ret = string.IsNullOrEmpty(tmp) ? defaultValue : Convert.ChangeType(tmp, p.PropertyType);
+                        ret = string.IsNullOrEmpty(text) ? defaultValue : Convert.ChangeType(text, p.PropertyType);
                     }
                     else if (p.PropertyType.GetGenericTypeDefinition() == typeof(Nullable<>))
                     {
                         // Nullable properties convert to their underlying type, so "5" for an int?
                         // property gives 5.
-                        ret = string.IsNullOrEmpty(tmp) ? defaultValue : Convert.ChangeType(tmp, Nullable.GetUnderlyingType(p.PropertyType));
+                        ret = string.IsNullOrEmpty(text) ? defaultValue : Convert.ChangeType(text, Nullable.GetUnderlyingType(p.PropertyType));
                     }
                     else
                     {
